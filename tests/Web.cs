@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Web;
+using System.Web.Hosting;
+using System.Web.SessionState;
+
+// Sets HttpContext.Current to a request for a page of web/, as the host would, for the helpers' in-process tests.
+static class Web
+{
+	public static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../web/"));
+
+	// What ASP.NET's host sets for an application's domain: with it, Server.MapPath resolves inside web/
+	// and the configuration is web/web.config, as on the host.
+	static Web()
+	{
+		var domain = AppDomain.CurrentDomain;
+		domain.SetData(".appDomain", "*");
+		domain.SetData(".:!MonoAspNetHostedApp!:.", "yes");
+		domain.SetData(".appPath", Root);
+		domain.SetData(".appVPath", "/");
+		domain.SetData(".appId", "site");
+		domain.SetData(".hostingVirtualPath", "/");
+		domain.SetData(".hostingInstallDir", Path.GetDirectoryName(typeof(object).Assembly.Location));
+	}
+
+	public static HttpContext Request(string page, string query = "", Dictionary<string, string> headers = null, string address = "127.0.0.1")
+	{
+		var context = new HttpContext(new Worker(page, query, headers ?? new Dictionary<string, string>(), address));
+		SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test", new SessionStateItemCollection(),
+			new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+		HttpContext.Current = context;
+		return context;
+	}
+
+	class Worker : SimpleWorkerRequest
+	{
+		readonly string page;
+		readonly Dictionary<string, string> headers;
+		readonly string address;
+
+		public Worker(string page, string query, Dictionary<string, string> headers, string address)
+			: base(page, query, new StringWriter())
+		{
+			this.page = "/" + page;
+			this.headers = headers;
+			this.address = address;
+		}
+
+		public override string GetFilePath() => page;
+		public override string GetUriPath() => page;
+		public override string GetRemoteAddress() => address;
+		public override string GetServerVariable(string name) => name == "URL" ? page : base.GetServerVariable(name);
+		public override string GetKnownRequestHeader(int index) => GetUnknownRequestHeader(GetKnownRequestHeaderName(index));
+		public override string GetUnknownRequestHeader(string name) => headers.TryGetValue(name, out var value) ? value : null;
+
+		public override string[][] GetUnknownRequestHeaders()
+		{
+			var list = new List<string[]>();
+			foreach (var header in headers)
+				if (GetKnownRequestHeaderIndex(header.Key) < 0) list.Add(new[] { header.Key, header.Value });
+			return list.ToArray();
+		}
+	}
+}
