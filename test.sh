@@ -1,11 +1,11 @@
 #!/usr/bin/env bash
-# Builds the site, the SQL Server stand-in and the tests, starts the stand-in and runs the tests.
+# Builds everything, starts the site with its SQL Server stand-in and Xvfb (start.sh), runs the tests, and stops the site.
 set -euo pipefail
 cd "$(dirname "$0")"
-export MONO_IOMAP=all
-dotnet build stubs/sqlserver -o run/sqlserver -v q -nologo
-dotnet run/sqlserver/SqlServerStandIn.dll db/schema.sql 1433 > run/sqlserver.log 2>&1 &
-standin=$!
-trap 'kill $standin 2>/dev/null' EXIT
-for i in $(seq 50); do (echo > /dev/tcp/127.0.0.1/1433) 2>/dev/null && break; sleep 0.2; done
-dotnet test tests/Tests.csproj
+mkdir -p run
+export MONO_IOMAP=all DISPLAY=:99
+bash start.sh > run/start.log 2>&1 &
+site=$!
+trap 'kill $site 2>/dev/null; wait $site 2>/dev/null || true' EXIT
+for i in $(seq 300); do grep -q "The site is at" run/start.log && break; kill -0 $site 2>/dev/null || { cat run/start.log; exit 1; }; sleep 0.5; done
+dotnet test tests/Tests.csproj "$@"

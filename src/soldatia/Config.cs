@@ -21,6 +21,10 @@ namespace soldatia
 		/// 相对于站点根目录的配置文件路径
 		/// </summary>
 		private string _filename;
+		/// <summary>
+		/// 当前页面目录下找不到配置文件时加在文件名前的路径，只对本次初始化有效
+		/// </summary>
+		private string _prefix;
 		private Hashtable _hashtable;
 		#endregion
 		#region Public Methods
@@ -38,15 +42,16 @@ namespace soldatia
 		/// 初始化操作
 		/// </summary>
 		private void Initialize() {
+			_prefix = string.Empty;
 			object obj = Caching.Get(ConfigFilePath);
 			if ( obj != null ) {
 				_hashtable = obj as Hashtable;
 			} else {
                 if ( !System.IO.File.Exists(ConfigFilePath) ) {
-					_filename = "../../bbs/" + _filename;
+					_prefix = "../../bbs/";
 					//再次验证物理文件是否存在
                     if ( !System.IO.File.Exists(ConfigFilePath) ) {
-						new Terminator().Throw("配置文件 " + _filename + " 不存在或访问被拒绝。");
+						new Terminator().Throw("配置文件 " + _prefix + _filename + " 不存在或访问被拒绝。");
 					}			
 				}
 				_hashtable = new Hashtable();
@@ -113,7 +118,7 @@ namespace soldatia
 				if ( '/' == _filename[0] && HttpContext.Current != null ) {
 					return HttpContext.Current.Server.MapPath(_filename);
 				} else {
-					return Fetch.MapPath(_filename);
+					return Fetch.MapPath(_prefix + _filename);
 				}
 			}
 		}

@@ -179,7 +179,13 @@ namespace soldatia {
 				for (int i = 0; i < cnum; i++) {
 					co[r1[i]] = cs;
 				}
+				// The answer is every character drawn in the repeated colour, left to right.
+				for (int i = 0; i < codeLength; i++) {
+					if (co[i] == cs) strevl += b[i].ToString();
+				}
 				tmesg = "请输入图中相同色的字符";
+			} else if (ModeType == 1) {
+				strevl = str;
 			} else if (ModeType == 2) {
 				bool falg = false;
 				// Redraws the class until one is present in str; with the default pool only

@@ -380,7 +380,7 @@ namespace soldatia
         }
         /// <summary>
         /// ymod 1 to 9 is a 3x3 grid read row by row: 1 is top-left, 5 is centre, 9 is
-        /// bottom-right. Left, right and top placements are inset by padd, and centred axes ignore
+        /// bottom-right. Left, right, top and bottom placements are inset by padd, and centred axes ignore
         /// it. For example, case 3 with width 300, pwidth 120 and padd 10 gives x 170. Any other
         /// ymod splits str, which the callers expect as "x,y".
         /// </summary>
@@ -407,13 +407,13 @@ namespace soldatia
                     string str6 = Convert.ToString(width - pwidth - padd) + "," + Convert.ToString((height - pheight) / 2);
                     return str6.Split(new Char[] { ',' });
                 case 7:
-                    string sevstr = Convert.ToString(padd) + "," + Convert.ToString(height - pheight + padd);
+                    string sevstr = Convert.ToString(padd) + "," + Convert.ToString(height - pheight - padd);
                     return sevstr.Split(new Char[] { ',' });
                 case 8:
-                    string eightstr = Convert.ToString((width - pwidth) / 2) + "," + Convert.ToString(height - pheight + padd);
+                    string eightstr = Convert.ToString((width - pwidth) / 2) + "," + Convert.ToString(height - pheight - padd);
                     return eightstr.Split(new Char[] { ',' });
                 case 9:
-                    string ninestr = Convert.ToString(width - pwidth - padd) + "," + Convert.ToString(height - pheight + padd);
+                    string ninestr = Convert.ToString(width - pwidth - padd) + "," + Convert.ToString(height - pheight - padd);
                     return ninestr.Split(new Char[] { ',' });
                 default:
                     return str.Split(new Char[] { ',' });

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" ValidateRequest="false" %><% Server.Transfer("../prompt.aspx"); %>
