@@ -12,6 +12,8 @@ class Site
 	public Site()
 	{
 		client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = false }) { BaseAddress = new Uri(Address) };
+		client.DefaultRequestHeaders.Add("Accept-Language", "zh-CN,zh;q=0.9");
+		client.DefaultRequestHeaders.Add("User-Agent", "Mozilla/5.0 (X11; Linux x86_64; rv:120.0) Gecko/20100101 Firefox/120.0");
 	}
 
 	public HttpResponseMessage Send(string url, HttpContent content = null, string referrer = null)

@@ -5,6 +5,9 @@ using System.Web;
 using System.Web.Hosting;
 using System.Web.SessionState;
 
+// The tests share the stand-in's tables and the site's files, so they run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 // Sets HttpContext.Current to a request for a page of web/, as the host would, for the helpers' in-process tests.
 static class Web
 {

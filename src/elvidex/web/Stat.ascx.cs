@@ -92,6 +92,7 @@ namespace elvidex.web
                 XL_SN.Expires = DateTime.Now.AddDays(0.01);
                 XL_SN.Values.Add("SN", VSerialNumber);
                 Response.AppendCookie(XL_SN);
+                Request.Cookies.Set(XL_SN);
             }
 
             //统计访客资料
