@@ -1411,7 +1411,7 @@ public class xmlwebconfig
                                                     }
                                                     break;
                                                 case "style":
-                                                    if (bintag == "bigbbs")
+                                                    if (bintag == "liyan")
                                                     {
                                                         if (tag == "style")
                                                         {
@@ -1452,7 +1452,7 @@ public class xmlwebconfig
                                                 case "cou":
                                                     if (bintag == "bigbbs")
                                                     {
-                                                        if (tag == "style")
+                                                        if (tag == "cou")
                                                         {
                                                             indexxml = nodemenu.Attributes["value"].Value;
                                                         }

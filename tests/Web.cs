@@ -27,13 +27,28 @@ static class Web
 		domain.SetData(".hostingInstallDir", Path.GetDirectoryName(typeof(object).Assembly.Location));
 	}
 
-	public static HttpContext Request(string page, string query = "", Dictionary<string, string> headers = null, string address = "127.0.0.1")
+	public static HttpContext Request(string page, string query = "", Dictionary<string, string> headers = null, string address = "127.0.0.1", byte[] body = null)
 	{
-		var context = new HttpContext(new Worker(page, query, headers ?? new Dictionary<string, string>(), address));
+		var context = new HttpContext(new Worker(page, query, headers ?? new Dictionary<string, string>(), address, body));
 		SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test", new SessionStateItemCollection(),
 			new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
 		HttpContext.Current = context;
 		return context;
+	}
+
+	// Runs a job that may end the response (Response.End) and returns what the response holds.
+	public static string Run(Action job)
+	{
+		var context = HttpContext.Current;
+		try
+		{
+			job();
+		}
+		catch (System.Threading.ThreadAbortException)
+		{
+			System.Threading.Thread.ResetAbort();
+		}
+		return ((Worker)((IServiceProvider)context).GetService(typeof(HttpWorkerRequest))).Output(context);
 	}
 
 	class Worker : SimpleWorkerRequest
@@ -41,14 +56,34 @@ static class Web
 		readonly string page;
 		readonly Dictionary<string, string> headers;
 		readonly string address;
+		readonly byte[] body;
+		readonly StringWriter output;
 
-		public Worker(string page, string query, Dictionary<string, string> headers, string address)
-			: base(page, query, new StringWriter())
+		public Worker(string page, string query, Dictionary<string, string> headers, string address, byte[] body)
+			: this(page, query, headers, address, body, new StringWriter())
+		{
+		}
+
+		Worker(string page, string query, Dictionary<string, string> headers, string address, byte[] body, StringWriter output)
+			: base(page, query, output)
 		{
 			this.page = "/" + page;
 			this.headers = headers;
 			this.address = address;
+			this.body = body;
+			this.output = output;
+			if (body != null) headers["Content-Length"] = body.Length.ToString();
 		}
+
+		public string Output(HttpContext context)
+		{
+			try { context.Response.Flush(); } catch (HttpException) { }
+			return output.ToString();
+		}
+
+		public override string GetHttpVerbName() => body == null ? "GET" : "POST";
+		public override byte[] GetPreloadedEntityBody() => body;
+		public override bool IsEntireEntityBodyIsPreloaded() => true;
 
 		public override string GetFilePath() => page;
 		public override string GetUriPath() => page;
