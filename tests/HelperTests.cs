@@ -146,14 +146,14 @@ public class HelperTests
 	[Fact]
 	public void DoadminReadsTheVisitorAndTheFiles()
 	{
-		Web.Request("shop/item.aspx", headers: Headers("Referer", "http://a.example/list.aspx", "User-Agent", "Mozilla/4.0 (Windows NT 5.1)", "Accept-Language", "en-US"), address: "192.168.0.12");
-		Assert.Equal("192.168.0.12", Doadmin.GetRealIP());
+		Web.Request("shop/item.aspx", headers: Headers("Referer", "http://a.example/list.aspx", "User-Agent", "Mozilla/4.0 (Windows NT 5.1)", "Accept-Language", "en-US"), address: "172.16.5.9");
+		Assert.Equal("172.16.5.9", Doadmin.GetRealIP());
 		Assert.Equal("http://a.example/list.aspx", Doadmin.GetPreUrl());
 		Assert.Equal("http://127.0.0.1/shop/item.aspx", Doadmin.GetUrl());
 		Assert.Equal("1024*768", Doadmin.GetScreen());
 		Assert.Equal("Windows XP", Doadmin.GetOS());
 		Assert.Equal("en-US", Doadmin.GetLAN());
-		new Connection().ExecSql("Insert Into ip (ips, ipe, address) Values ('192168000', '192168099', '内网 地址')");
+		new Connection().ExecSql("Insert Into ip (ips, ipe, address) Values ('1721650', '1721660', '内网 地址')");
 		Assert.Equal("内网 地址", Doadmin.GetArear());
 
 		Web.Request("shop/item.aspx", headers: Headers("Via", "proxy", "X-Forwarded-For", "5.6.7.8", "User-Agent", "Something/1.0"), address: "10.0.0.7");
