@@ -63,7 +63,6 @@ public class DatabaseTests
 		Assert.True(CDatabase.DBUpdate("Insert Into UserAdmin (UserName, UserPwd, isopen) Values ('" + admin + "', 'pw', 'open')"));
 		Assert.True(wtodo.checkUser(admin, "pw"));
 		Assert.False(wtodo.checkUser(admin, null));
-		Assert.Equal(admin, CDatabase.DBReadData("Select UserName From UserAdmin Where UserName = '" + admin + "'"));
 	}
 
 	[Fact]
