@@ -18,8 +18,7 @@ public class ForumPagesTests
 	static string Member(int integral)
 	{
 		string name = Unique("会员");
-		Assert.True(new Connection().ExecSql("Insert Into MemberVIP (vipusername, vipuserpwd, isok, Integral, vipright, addtime, enddate, vipBirthday, logintimes) Values ('"
-			+ name + "', 'secret', 'y', " + integral + ", 0, '" + DateTime.Now + "', '" + DateTime.Now + "', '1990-01-01', 1)"));
+		Assert.True(new Connection().ExecSql("Insert Into MemberVIP (vipusername, vipuserpwd, isok, Integral) Values (N'" + name + "', N'secret', 'y', " + integral + ")"));
 		return name;
 	}
 
@@ -70,6 +69,10 @@ public class ForumPagesTests
 		Assert.Contains("var _adname = '论坛广告';", html);
 		Assert.Contains("var _advalue = 'uploadfiles/ads/banner.gif';", html);
 		Assert.Contains("var _adlinkurl = 'http://127.0.0.1:8080/bbs/';", html);
+		var banner = new Site().Send("bbs/uploadfiles/ads/banner.gif");
+		Assert.Equal("image/gif", banner.Content.Headers.ContentType.MediaType);
+		using (var image = new Bitmap(new MemoryStream(banner.Content.ReadAsByteArrayAsync().Result)))
+			Assert.Equal(new Size(468, 60), image.Size);
 	}
 
 	[Fact]

@@ -76,6 +76,7 @@ public class StatPagesTests
 		Assert.Contains("<tr id=\"average\"><td>日均</td><td>" + 21 / days + "</td>", html);
 		// The highest day: today's row and the one a year ago share a day of the month, 5 + 9.
 		Assert.Contains("<tr id=\"highest\"><td>最高</td><td>14</td>", html);
+		Assert.Contains("<iframe src=\"chart/hour_analysis.txt\"></iframe>", html.Substring(html.IndexOf("</table>")));
 
 		var labels = Field("hour_analysis.txt", "x_labels").Split(',');
 		Assert.Equal(24, labels.Length);
@@ -92,9 +93,11 @@ public class StatPagesTests
 		Analysis(today.AddYears(-2), 40, 20, 10);
 		var response = new Site().Send("stat/admin/flow_analysis.aspx");
 		Assert.Equal(200, (int)response.StatusCode);
+		string html = Site.Text(response);
 
 		foreach (var chart in new[] { ("day_analysis.txt", today.Day), ("month_analysis.txt", today.Month), ("year_analysis.txt", today.Year) })
 		{
+			Assert.Contains("<iframe src=\"chart/" + chart.Item1 + "\"></iframe>", html);
 			var labels = Field(chart.Item1, "x_labels").Split(',').ToList();
 			int at = labels.IndexOf(chart.Item2.ToString());
 			Assert.Equal("5", Field(chart.Item1, "values").Split(',')[at]);
@@ -114,7 +117,11 @@ public class StatPagesTests
 		Visit("10.0.0.2", "http://www.google.com/search?q=%E7%BB%9F%E8%AE%A1&hl=zh", DateTime.Now);
 		Visit("10.0.0.3", "http://www.baidu.com/s?wd=%D6%D0%CE%C4", DateTime.Now);
 		Visit("10.0.0.4", "直接输入", DateTime.Now);
-		Assert.Equal(200, (int)new Site().Send("stat/admin/content_analysis.aspx").StatusCode);
+		var response = new Site().Send("stat/admin/content_analysis.aspx");
+		Assert.Equal(200, (int)response.StatusCode);
+		string html = Site.Text(response);
+		Assert.Contains("<iframe src=\"chart/search_analysis.xml\"></iframe>", html);
+		Assert.Contains("<iframe src=\"chart/keywords_analysis.xml\"></iframe>", html);
 
 		string engines = File.ReadAllText(Path.Combine(Chart, "search_analysis.xml"));
 		Assert.Contains("<slice title=\"Google\" color=\"0x04D215\" pull_out=\"true\">2</slice>", engines);

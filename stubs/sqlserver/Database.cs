@@ -1,5 +1,5 @@
 // Stand-in for Microsoft SQL Server: the SQLite database behind it, and the translation of the SQL Server
-// constructs that the site's own statements use (Top, Getdate, Datediff, DatePart, Patindex,
+// constructs that the site's own statements use (Top, Getdate also as a column's default, Datediff, DatePart, Patindex,
 // Select ... into #t, several statements in one batch, date literals as DateTime.ToString() writes them).
 using System.Globalization;
 using System.Text;
@@ -161,6 +161,7 @@ class Database
 			{
 				text = Regex.Replace(text, @"\bint\s+identity\s*\(\s*\d+\s*,\s*\d+\s*\)\s+primary\s+key", "INTEGER PRIMARY KEY AUTOINCREMENT", RegexOptions.IgnoreCase);
 				text = Regex.Replace(text, @"\b(n?varchar|n?char|n?text)\b(\s*\(\s*(\d+|max)\s*\))?", "$0 COLLATE NOCASE", RegexOptions.IgnoreCase);
+				text = Regex.Replace(text, @"\bdefault\s+getdate\s*\(\s*\)", "DEFAULT (getdate())", RegexOptions.IgnoreCase);
 			}
 			if (text.Length > 0) statements.Add(text);
 		}

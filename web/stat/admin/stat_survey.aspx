@@ -13,5 +13,7 @@
 <tr id="average"><td>日均</td><td><%= iAvgdayPV %></td><td><%= iAvgdayUV %></td><td><%= iAvgdayIP %></td></tr>
 <tr id="highest"><td>最高</td><td><%= iHighPV %></td><td><%= iHighUV %></td><td><%= iHighIP %></td></tr>
 </table>
+<h3>时段流量</h3>
+<iframe src="chart/hour_analysis.txt"></iframe>
 </body>
 </html>
