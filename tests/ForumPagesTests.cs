@@ -51,7 +51,9 @@ public class ForumPagesTests
 		Assert.True(conn.ExecSql("Insert Into BBS_Announce (A_Title, A_Content, A_Poster, A_PostDT) Values ('" + title + "', '&lt;b&gt;正文&lt;/b&gt;', '版主', '12/1/2026 9:30:00 AM')"));
 		string id = conn.GetScalar("Select A_Id From BBS_Announce Where A_Title = '" + title + "'");
 
-		string html = new Site().Get("bbs/announce.aspx?id=" + id);
+		var response = new Site().Send("bbs/announce.aspx?id=" + id);
+		Assert.Equal("utf-8", response.Content.Headers.ContentType.CharSet);
+		string html = Site.Text(response);
 		Assert.Contains(">" + title + "</td>", html);
 		Assert.Contains("<b>正文</b>", html);
 		Assert.Contains("<b>发布人</b>:版主<br /><b>发布时间</b>:" + new DateTime(2026, 12, 1, 9, 30, 0), html);
@@ -87,6 +89,7 @@ public class ForumPagesTests
 		Assert.True(conn.ExecSql("Insert Into BBS_Topic (T_Bid, T_Title, T_Content, T_PostDT, T_IsDelete) Values (" + bid + ", '已删除', '', '" + DateTime.Now + "', 1)"));
 
 		var response = new Site().Send("bbs/rss.aspx?bid=" + bid);
+		Assert.Null(response.Content.Headers.ContentType.CharSet);
 		var feed = new XmlDocument();
 		feed.Load(new MemoryStream(response.Content.ReadAsByteArrayAsync().Result));
 		Assert.Equal("论坛" + board + "最新主题", feed.SelectSingleNode("/rss/channel/title").InnerText);
