@@ -16,15 +16,47 @@ public class CDatabase
         return new SqlConnection(System.Configuration.ConfigurationManager.AppSettings["Custmerconn"].ToString());
     }
 
-    //执行SQL语句
-    public static bool DBUpdate(string sqlstr)
+    //执行SQL语句，语句中的值以参数传入
+    public static bool DBUpdate(string sqlstr, params SqlParameter[] parameters)
     {
-        return new obnoro.Connection().ExecSql(sqlstr);
+        try
+        {
+            using (SqlConnection conn = wtoconn())
+            using (SqlCommand cmd = Command(sqlstr, conn, parameters))
+            {
+                cmd.ExecuteNonQuery();
+            }
+            return true;
+        }
+        catch
+        {
+            return false;
+        }
     }
 
-    //读取第一行第一列的值
-    public static string DBReadData(string sqlstr)
+    //读取第一行第一列的值，出错时为空字符串
+    public static string DBReadData(string sqlstr, params SqlParameter[] parameters)
     {
-        return new obnoro.Connection().GetScalar(sqlstr);
+        try
+        {
+            using (SqlConnection conn = wtoconn())
+            using (SqlCommand cmd = Command(sqlstr, conn, parameters))
+            {
+                return Convert.ToString(cmd.ExecuteScalar());
+            }
+        }
+        catch
+        {
+            return string.Empty;
+        }
+    }
+
+    //打开连接并建立带参数的命令
+    private static SqlCommand Command(string sqlstr, SqlConnection conn, SqlParameter[] parameters)
+    {
+        SqlCommand cmd = new SqlCommand(sqlstr, conn);
+        cmd.Parameters.AddRange(parameters);
+        conn.Open();
+        return cmd;
     }
 }

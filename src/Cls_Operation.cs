@@ -217,9 +217,9 @@ public class Cls_Operation
     public String GetIP()
     {
         String sIP = null;
-        // When a proxy sets HTTP_VIA, the first entry of X-Forwarded-For is taken as the client
-        // address; this throws if HTTP_VIA is present without X-Forwarded-For.
-        if (System.Web.HttpContext.Current.Request.ServerVariables["HTTP_VIA"] != null)
+        // When a proxy sets HTTP_VIA and X-Forwarded-For, the first entry of X-Forwarded-For is
+        // taken as the client address.
+        if (System.Web.HttpContext.Current.Request.ServerVariables["HTTP_VIA"] != null && System.Web.HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"] != null)
         {
             sIP = (System.Web.HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"].ToString().Split(','))[0].Trim();
         }
@@ -244,9 +244,10 @@ public class Cls_Operation
     {
         try
         {
-            long longIP = Convert.ToInt64(GetIP().Replace(".", ""));
+            // Each part is padded to three digits, e.g. 1.2.3.40 gives 001002003040, so the
+            // numbers keep the order of the addresses.
+            long longIP = Convert.ToInt64(string.Concat(Array.ConvertAll(GetIP().Split('.'), part => part.PadLeft(3, '0'))));
             OpenConn();
-            // CloseConn only runs when the query succeeds; an exception here leaves Conn open.
             SqlCommand objCmd = new SqlCommand("select address from ip where cast(ips as bigint) < " + longIP + " and cast(ipe as bigint) > " + longIP + "", Conn);
             String strArea = Convert.ToString(objCmd.ExecuteScalar());
             CloseConn();
@@ -258,7 +259,7 @@ public class Cls_Operation
             {
                 strArea = "Unknown ipaddress";
             }
-            if (longIP == 127001)
+            if (longIP == 127000000001)
             {
                 strArea = "Local ipaddress";
             }
@@ -268,7 +269,10 @@ public class Cls_Operation
         {
             return "";
         }
-
+        finally
+        {
+            CloseConn();
+        }
     }
     #endregion
 
@@ -382,11 +386,11 @@ public class Cls_Operation
         {
             sOS = "Windows CE";
         }
-        else if (tmpOS.Contains("Windows NT 98"))
+        else if (tmpOS.Contains("Windows 98"))
         {
             sOS = "Windows 98";
         }
-        else if (tmpOS.Contains("Windows NT 95"))
+        else if (tmpOS.Contains("Windows 95"))
         {
             sOS = "Windows 95";
         }
@@ -460,9 +464,9 @@ public class Cls_Operation
     {
         String sLanguage;
         HttpRequest objResponse = System.Web.HttpContext.Current.Request;
-        // Takes the first Accept-Language entry as sent, quality suffix included; this throws when
-        // the header is absent and UserLanguages is null.
-        sLanguage = objResponse.UserLanguages[0];
+        // Takes the first Accept-Language entry as sent, quality suffix included; empty when the
+        // header is absent.
+        sLanguage = objResponse.UserLanguages == null ? string.Empty : objResponse.UserLanguages[0];
         return sLanguage;
     }
     #endregion
@@ -481,8 +485,8 @@ public class Cls_Operation
         StringBuilder sb = new StringBuilder(iLength);
         for (int i = 0; i < iLength; i++)
         {
-            // Next(0, 9) excludes its upper bound, so each digit is 0 to 8 and 9 never appears.
-            sb.Append(ro.Next(0, 9));
+            // Next(0, 10) excludes its upper bound, so each digit is 0 to 9.
+            sb.Append(ro.Next(0, 10));
         }
         switch (sType)
         {
@@ -605,13 +609,12 @@ public class Cls_Operation
     public bool SaveLog(String sLog)
     {
         string[] arr = System.Web.HttpContext.Current.Request.ServerVariables["URL"].ToString().Split('/');
-        // Throws outside the try if the session has no "UserName_Back", so logging from an
-        // unauthenticated request throws instead of returning false.
-        String strOperator = System.Web.HttpContext.Current.Session["UserName_Back"].ToString();
         String strDate = System.DateTime.Now.ToString();
         String strIp = GetIP();
         try
         {
+            // Logging from a request whose session has no "UserName_Back" returns false.
+            String strOperator = System.Web.HttpContext.Current.Session["UserName_Back"].ToString();
             OpenConn();
             SqlCommand objCmd = new SqlCommand("Insert Into Sys_Log (L_Operator,L_Object,L_Content,L_Date,L_Ip) Values(@Operator,@Object,@Content,@Date,@Ip)", Conn);
             objCmd.Parameters.AddWithValue("@Operator", strOperator);
@@ -650,9 +653,8 @@ public class Cls_Operation
         string QueryStringName = request.Url.AbsoluteUri.ToString();
         int QueryStringNameTemp = 0;
         int QueryStringFlagTemp = 0;
-        // Counts '&' in the full URL; the switch below keeps at most the first three '&'-separated
-        // pieces so earlier query values survive while the old "page=" value, expected last, is
-        // dropped. With four or more '&' no case matches and the prefix stays empty.
+        // Counts '&' in the full URL; the switch below keeps every '&'-separated piece but the last
+        // so earlier query values survive while the old "page=" value, expected last, is dropped.
         for (int j = 0; j < QueryStringName.Length; j++)
         {
             if (QueryStringName[j] == '&')
@@ -673,8 +675,20 @@ public class Cls_Operation
         {
             case 0:
                 // With no '&' the whole URL is kept, e.g. "list.aspx?id=3" gives "list.aspx?id=3&"
-                // and links become "list.aspx?id=3&page=2".
-                Servervariables = QueryStringName + "&";
+                // and links become "list.aspx?id=3&page=2"; "list.aspx" gives "list.aspx?", and an
+                // old page value that is the only query value is dropped.
+                if (QueryStringFlagTemp == 0)
+                {
+                    Servervariables = QueryStringName + "?";
+                }
+                else if (request.QueryString["page"] != null)
+                {
+                    Servervariables = QueryStringName.Split('?')[0] + "?";
+                }
+                else
+                {
+                    Servervariables = QueryStringName + "&";
+                }
                 break;
 
             case 1:
@@ -690,6 +704,10 @@ public class Cls_Operation
             case 3:
                 ServerNamePath = QueryStringName.Split('&');
                 Servervariables = ServerNamePath[0] + "&" + ServerNamePath[1] + "&" + ServerNamePath[2] + "&";
+                break;
+
+            default:
+                Servervariables = QueryStringName.Substring(0, QueryStringName.LastIndexOf('&') + 1);
                 break;
         }
 
@@ -709,13 +727,10 @@ public class Cls_Operation
         }
 
         int cp;
-        if (request.QueryString["page"] == null)
+        // A missing or non-numeric page value, such as two joined values, counts as page 1.
+        if (request.QueryString["page"] == null || !int.TryParse(request.QueryString["page"], out cp))
         {
             cp = 1;
-        }
-        else
-        {
-            cp = Convert.ToInt32(request.QueryString["page"].ToString());
         }
 
 
@@ -724,14 +739,12 @@ public class Cls_Operation
         pds.DataSource = ds.Tables[dsName].DefaultView;
         pds.AllowPaging = true;
         pds.PageSize = pagesize;
-        // The clamps read the raw query value again rather than cp, so a non-numeric "page" throws
-        // in Convert.ToInt32 before reaching here; values below 1 become page 1 and values past
-        // the last page become the last page.
-        if (Convert.ToInt32(request.QueryString["page"]) < 1)
+        // Values below 1 become page 1 and values past the last page become the last page.
+        if (cp < 1)
         {
             cp = 1;
         }
-        if (Convert.ToInt32(request.QueryString["page"]) > pds.PageCount)
+        if (request.QueryString["page"] != null && cp > pds.PageCount)
         {
             // With an empty table PageCount is 0, so cp becomes 0 and CurrentPageIndex below is
             // set to -1.

@@ -23,7 +23,7 @@ public class Doadmin
     /// <param name="dv"></param>
     public static void ddldatabind(System.Web.UI.WebControls.DropDownList dl,string sqlstr,string dt,string dv)
     {
-        SqlConnection conn = CDatabase.wtoconn();
+        using SqlConnection conn = CDatabase.wtoconn();
         conn.Open(); //打开数据库	
         SqlDataAdapter da = new SqlDataAdapter(sqlstr, conn);
         DataSet ds = new DataSet();
@@ -62,7 +62,7 @@ public class Doadmin
     /// <param name="sqlstr"></param>
     public static void gvdatabind(System.Web.UI.WebControls.GridView gv, string sqlstr)
     {
-        SqlConnection conn = CDatabase.wtoconn();
+        using SqlConnection conn = CDatabase.wtoconn();
         conn.Open(); //打开数据库
 
         SqlDataAdapter da = new SqlDataAdapter(sqlstr, conn);
@@ -82,7 +82,7 @@ public class Doadmin
     {
         try
         {
-            SqlConnection conn = CDatabase.wtoconn();
+            using SqlConnection conn = CDatabase.wtoconn();
             conn.Open(); //打开数据库
             SqlCommand Cmd = new SqlCommand();
             Cmd.CommandText = sqlstr;
@@ -103,7 +103,7 @@ public class Doadmin
     /// <param name="sqlstr"></param>
     public static void Execsql(string sqlstr)
     {
-        SqlConnection conn = CDatabase.wtoconn();
+        using SqlConnection conn = CDatabase.wtoconn();
         conn.Open(); //打开数据库
 
         SqlCommand Cmd = new SqlCommand();
@@ -139,7 +139,7 @@ public class Doadmin
         {
             System.Web.HttpRequest Request = System.Web.HttpContext.Current.Request;
 
-            if (Request.ServerVariables["HTTP_VIA"] != null)
+            if (Request.ServerVariables["HTTP_VIA"] != null && Request.ServerVariables["HTTP_X_FORWARDED_FOR"] != null)
             {
                 ip = Request.ServerVariables["HTTP_X_FORWARDED_FOR"].ToString().Split(',')[0].Trim();
             }
@@ -241,11 +241,11 @@ public class Doadmin
             {
                 QiTa = "Windows NT4";
             }
-            else if (UserAgent.Contains("NT 98"))
+            else if (UserAgent.Contains("Windows 98"))
             {
                 QiTa = "Windows 98";
             }
-            else if (UserAgent.Contains("NT 95"))
+            else if (UserAgent.Contains("Windows 95"))
             {
                 QiTa = "Windows 95";
             }
@@ -283,7 +283,7 @@ public class Doadmin
     {
         System.Web.HttpRequest Request = System.Web.HttpContext.Current.Request;
         string YuYan;
-        YuYan = Request.UserLanguages[0];
+        YuYan = Request.UserLanguages == null ? string.Empty : Request.UserLanguages[0];
         return YuYan;
 
     }
@@ -296,9 +296,10 @@ public class Doadmin
         try
         {
             string address;
-            SqlConnection conn = new SqlConnection("server=ipdb.example;database=ip;user id=ipuser;pwd=PASSWORD_PLACEHOLDER;");
+            using SqlConnection conn = new SqlConnection("server=ipdb.example;database=ip;user id=ipuser;pwd=PASSWORD_PLACEHOLDER;");
             conn.Open();
-            long ipr = Convert.ToInt64(GetRealIP().ToString().Replace(".", ""));
+            // 每段补足三位再连接，如 1.2.3.40 为 001002003040，数值大小与地址顺序一致
+            long ipr = Convert.ToInt64(string.Concat(Array.ConvertAll(GetRealIP().ToString().Split('.'), part => part.PadLeft(3, '0'))));
             SqlCommand comm = new SqlCommand(@"select address from IP where cast(IPS as BIGINT)<" + ipr + " and cast(IPE as BIGINT)>" + ipr + "", conn);
             address = Convert.ToString(comm.ExecuteScalar());
             return address;
@@ -452,10 +453,8 @@ public class Doadmin
             }
         }
         int j = 0;
-        if (Request.QueryString["page"] == null)
+        if (Request.QueryString["page"] == null || !int.TryParse(Request.QueryString["page"], out j))
             j = 1;
-        else
-            j = Convert.ToInt32(Request.QueryString["page"].ToString());
 
         //数据集赋给分载控件
         PagedDataSource objPage = new PagedDataSource();
@@ -464,11 +463,11 @@ public class Doadmin
         objPage.AllowPaging = true;
         objPage.PageSize = pagesize;
 
-        if (Convert.ToInt32(Request.QueryString["page"]) < 1)
+        if (j < 1)
         {
             j = 1;
         }
-        if (Convert.ToInt32(Request.QueryString["page"]) > objPage.PageCount)
+        if (Request.QueryString["page"] != null && j > objPage.PageCount)
         {
             j = objPage.PageCount;
         }
@@ -854,10 +853,8 @@ public class Doadmin
             }
         }
         int j = 0;
-        if (Request.QueryString["page"] == null)
+        if (Request.QueryString["page"] == null || !int.TryParse(Request.QueryString["page"], out j))
             j = 1;
-        else
-            j = Convert.ToInt32(Request.QueryString["page"].ToString());
 
         //数据集赋给分载控件
         PagedDataSource objPage = new PagedDataSource();
@@ -866,11 +863,11 @@ public class Doadmin
         objPage.AllowPaging = true;
         objPage.PageSize = pagesize;
 
-        if (Convert.ToInt32(Request.QueryString["page"]) < 1)
+        if (j < 1)
         {
             j = 1;
         }
-        if (Convert.ToInt32(Request.QueryString["page"]) > objPage.PageCount)
+        if (Request.QueryString["page"] != null && j > objPage.PageCount)
         {
             j = objPage.PageCount;
         }

@@ -13,9 +13,9 @@ public class TOPdo
     {
         try
         {
-            SqlConnection conn = CDatabase.wtoconn();
+            using SqlConnection conn = CDatabase.wtoconn();
             conn.Open();
-            SqlCommand myCom = new SqlCommand(sqlstr, conn);
+            using SqlCommand myCom = new SqlCommand(sqlstr, conn);
             myCom.ExecuteNonQuery();
             conn.Close();
             return true;
@@ -29,9 +29,9 @@ public class TOPdo
     #region 购物车数据处理
     public static bool ExecW(int userid, int pid, string Catt)
     {
-        SqlConnection conn = CDatabase.wtoconn();
+        using SqlConnection conn = CDatabase.wtoconn();
         conn.Open();
-        SqlCommand myCom = new SqlCommand("select count(*) from cart where userid=" + userid + " and pid=" + pid + " and Attribute=@Catt", conn);
+        using SqlCommand myCom = new SqlCommand("select count(*) from cart where userid=" + userid + " and pid=" + pid + " and Attribute=@Catt", conn);
         myCom.Parameters.AddWithValue("@Catt", (object)Catt ?? string.Empty);
         int k = Convert.ToInt32(myCom.ExecuteScalar());
         if (k > 0)
@@ -49,9 +49,9 @@ public class TOPdo
     //验证管理帐号是否为会员
     public static bool chkadminuser(string username)
     {
-        SqlConnection conn = CDatabase.wtoconn();
+        using SqlConnection conn = CDatabase.wtoconn();
         conn.Open();
-        SqlCommand myCom = new SqlCommand("select count(*) from MemberVIP where vipusername=@username", conn);
+        using SqlCommand myCom = new SqlCommand("select count(*) from MemberVIP where vipusername=@username", conn);
         myCom.Parameters.AddWithValue("@username", (object)username ?? string.Empty);
         int i = Convert.ToInt32(myCom.ExecuteScalar());
         if (i > 0)
@@ -66,9 +66,9 @@ public class TOPdo
     //会员登录
     public static bool checkUser(string UserName, string PassWord)
     {
-        SqlConnection conn = CDatabase.wtoconn();
+        using SqlConnection conn = CDatabase.wtoconn();
         conn.Open();
-        SqlCommand myCom = new SqlCommand("select count(*) from MemberVIP where vipusername=@UserName and vipuserpwd=@PassWord and isok='y'", conn);
+        using SqlCommand myCom = new SqlCommand("select count(*) from MemberVIP where vipusername=@UserName and vipuserpwd=@PassWord and isok='y'", conn);
         myCom.Parameters.AddWithValue("@UserName", (object)UserName ?? string.Empty);
         myCom.Parameters.AddWithValue("@PassWord", (object)PassWord ?? string.Empty);
         int i = Convert.ToInt32(myCom.ExecuteScalar());

@@ -10,9 +10,9 @@ public class wtodo
 
     public static bool checkUser(string UserName, string PassWord)
     {
-        SqlConnection conn = CDatabase.wtoconn();
+        using SqlConnection conn = CDatabase.wtoconn();
         conn.Open();
-        SqlCommand myCom = new SqlCommand("select count(*) from UserAdmin where UserName=@UserName and UserPwd=@PassWord and isopen='open'", conn);
+        using SqlCommand myCom = new SqlCommand("select count(*) from UserAdmin where UserName=@UserName and UserPwd=@PassWord and isopen='open'", conn);
         myCom.Parameters.AddWithValue("@UserName", (object)UserName ?? string.Empty);
         myCom.Parameters.AddWithValue("@PassWord", (object)PassWord ?? string.Empty);
         int i = Convert.ToInt32(myCom.ExecuteScalar());

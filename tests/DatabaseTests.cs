@@ -26,6 +26,16 @@ public class DatabaseTests
 		var set = conn.GetDataSet("Select B_Text From BBS_Board Where B_Id = " + id, "Boards");
 		Assert.Equal(name, set.Tables["Boards"].Rows[0][0]);
 		Assert.Equal(new[] { id, name }, conn.GetColumns("Select B_Id, B_Text From BBS_Board Where B_Id = " + id));
+
+		// Closing a reader closes the connection that it read through.
+		var reader = conn.GetDataReader("Select B_Text From BBS_Board Where B_Id = " + id);
+		Assert.True(reader.Read());
+		reader.Close();
+		Assert.Equal(System.Data.ConnectionState.Closed, conn.Conn.State);
+		reader = conn.GetDataReader_Main("Select B_Text From BBS_Board Where B_Id = " + id);
+		Assert.True(reader.Read());
+		reader.Close();
+		Assert.Equal(System.Data.ConnectionState.Closed, conn.MainConn.State);
 	}
 
 	[Fact]
@@ -79,7 +89,7 @@ public class DatabaseTests
 		Assert.Equal(2, op.GetRowsCount_Child("Select 1 From Stat_Search_Engine Where S_Name = '" + name + "'"));
 		Assert.Equal(2, op.GetDataSet_Child("Select * From Stat_Search_Engine Where S_Name = '" + name + "'", "e").Tables["e"].Rows.Count);
 
-		Assert.True(op.ExecSql("Insert Into ip (ips, ipe, address) Values ('192168000', '192168099', 'CZ88.NET 测试 网段')"));
+		Assert.True(op.ExecSql("Insert Into ip (ips, ipe, address) Values ('192168000010', '192168000099', 'CZ88.NET 测试 网段')"));
 		Assert.False(op.ExecSql("Insert Into NoSuchTable Values (1)"));
 		Web.Request("bbs/announce.aspx", address: "192.168.0.12");
 		Assert.Equal("测试网段", op.GetArea());

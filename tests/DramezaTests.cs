@@ -74,10 +74,21 @@ public class DramezaTests
 		Assert.Equal("http://127.0.0.1/blog/?id=" + user.UserId, user.BlogUrl);
 		Assert.Equal("", SessionState.GetString("username"));
 
+		var nobody = new UserInfo(Unique("nobody"));
+		Assert.Equal("", nobody.UserName);
+		Assert.Equal("", nobody.Grade);
+		Assert.Equal(0, nobody.Rank);
+
 		var newcomer = new UserInfo(Member(0, 1, "v"));
 		Assert.Equal(1, newcomer.Rank);
 		Assert.Equal("版主", newcomer.Grade);
 		Assert.Equal("女", newcomer.Sex);
+
+		// A member who gave no birthday still logs in.
+		string nobirthday = Member(0, 0);
+		conn.ExecSql("Update MemberVIP Set vipBirthday = Null Where vipusername = '" + nobirthday + "'");
+		new UserInfo().SetUserInfo(nobirthday, true);
+		Assert.Equal(nobirthday, context.Session["username"]);
 
 		new UserInfo().SetUserInfo(name, true);
 		Assert.Equal(name, context.Session["username"]);
@@ -99,12 +110,12 @@ public class DramezaTests
 	{
 		Web.Request("bbs/board.aspx");
 		var conn = new Connection();
-		string parent = Unique("父版"), child = Unique("子版");
+		string parent = Unique("父版"), child = Unique("子'版");
 		conn.ExecSql("Insert Into BBS_Board (B_Text, B_Pid) Values ('" + parent + "', 0)");
 		string pid = conn.GetScalar("Select B_Id From BBS_Board Where B_Text = '" + parent + "'");
-		conn.ExecSql("Insert Into BBS_Board (B_Text, B_Pid) Values ('" + child + "', " + pid + ")");
+		conn.ExecSql("Insert Into BBS_Board (B_Text, B_Pid) Values ('" + child.Replace("'", "''") + "', " + pid + ")");
 		conn.ExecSql("Insert Into BBS_Board (B_Text, B_Pid, B_IsHidden) Values ('hidden', " + pid + ", 1)");
-		string cid = conn.GetScalar("Select B_Id From BBS_Board Where B_Text = '" + child + "'");
+		string cid = conn.GetScalar("Select B_Id From BBS_Board Where B_Text = '" + child.Replace("'", "''") + "'");
 
 		string jump = UtilityHandler.GetBoardJump(int.Parse(cid));
 		Assert.Contains("<option value=\"" + pid + "\" style=\"color:#000\">╋ " + parent + "</option>", jump);
@@ -114,11 +125,14 @@ public class DramezaTests
 		string bar = UtilityHandler.GetNavigation(cid, " → 发帖");
 		Assert.Contains("<a href=\"board.aspx?bid=" + pid + "\" onmouseover=\"showMenu(event, " + pid + ", 0);\">" + parent + "</a>", bar);
 		Assert.Contains("<a href=\"board.aspx?bid=" + cid + "\">" + child + "</a> → 发帖", bar);
-		Assert.Contains("'" + cid + "':{'BoardId':" + cid + ",'Depth':1,'BoardType':'" + child + "','ParentId':" + pid, bar);
+		Assert.Contains("'" + cid + "':{'BoardId':" + cid + ",'Depth':1,'BoardType':'" + child.Replace("'", "\\u0027") + "','ParentId':" + pid, bar);
+		Assert.Contains("var boardid = " + cid + ";", bar);
 		bar = UtilityHandler.GetNavigation(pid, null);
 		Assert.Contains("&nbsp;→&nbsp; <a href=\"board.aspx?bid=" + pid + "\">" + parent + "</a>", bar);
 		bar = UtilityHandler.GetNavigation("", null);
 		Assert.DoesNotContain("&nbsp;→&nbsp;", bar);
+		Assert.Contains("var boardid = 0;", bar);
+		Assert.Contains("var boardid = 0;", UtilityHandler.GetNavigation("x", null));
 	}
 
 	[Fact]
@@ -136,6 +150,10 @@ public class DramezaTests
 		Assert.True(UtilityHandler.IsLogin());
 		Assert.Equal(1, UtilityHandler.UserIdentity(bid));
 		Assert.Equal(0, UtilityHandler.UserIdentity("987654"));
+		// A moderator whose name is only part of another moderator's name is not that board's moderator.
+		context.Session["username"] = master.Substring(0, master.Length - 1);
+		conn.ExecSql("Insert Into MemberVIP (vipusername, vipuserpwd, isok, vipright) Values ('" + context.Session["username"] + "', 'pw', 'y', 1)");
+		Assert.Equal(0, UtilityHandler.UserIdentity(bid));
 		context.Session["username"] = Member(10, 2);
 		Assert.Equal(2, UtilityHandler.UserIdentity(bid));
 	}
@@ -163,13 +181,13 @@ public class DramezaTests
 	[Fact]
 	public void UtilityHandlerPromptsAlertsAndClosesTheForum()
 	{
-		Web.Request("bbs/post.aspx", headers: new System.Collections.Generic.Dictionary<string, string> { ["Referer"] = "http://127.0.0.1/bbs/index.aspx" });
+		Web.Request("bbs/post.aspx", headers: new System.Collections.Generic.Dictionary<string, string> { ["Referer"] = "http://127.0.0.1/bbs/index.aspx?q=\"a\"" });
 		string page = Web.Run(() => UtilityHandler.Prompt("保存<成功>", "提示", "links", "board.aspx", false, "ok.gif"));
 		Assert.Contains("<form name=\"prompt\" action=\"prompt.aspx\" method=\"post\" target=\"_blank\">", page);
 		Assert.Contains("name=\"__Prompt_Message__\" value=\"保存&lt;成功&gt;\"", page);
 		Assert.Contains("name=\"__Prompt_AutoJump__\" value=\"board.aspx\"", page);
 		Assert.Contains("name=\"__Prompt_IsShowBack__\" value=\"0\"", page);
-		Assert.Contains("name=\"__Prompt_Referer__\" value=\"http://127.0.0.1/bbs/index.aspx\"", page);
+		Assert.Contains("name=\"__Prompt_Referer__\" value=\"http://127.0.0.1/bbs/index.aspx?q=&quot;a&quot;\"", page);
 
 		Web.Request("bbs/post.aspx");
 		Assert.Contains("{message:\"已保存\", url:\"board.aspx\"};", Web.Run(() => UtilityHandler.Alert("已保存", "board.aspx")));

@@ -75,6 +75,21 @@ public class ForumPagesTests
 		Assert.Equal("image/gif", banner.Content.Headers.ContentType.MediaType);
 		using (var image = new Bitmap(new MemoryStream(banner.Content.ReadAsByteArrayAsync().Result)))
 			Assert.Equal(new Size(468, 60), image.Size);
+
+		// With no ads in the file the page answers with none.
+		string ads = Path.Combine(Web.Root, "bbs/ads.xml");
+		byte[] shipped = System.IO.File.ReadAllBytes(ads);
+		System.IO.File.WriteAllText(ads, "<?xml version=\"1.0\" encoding=\"utf-8\"?><Ads></Ads>");
+		try
+		{
+			var none = new Site().Send("bbs/ads.aspx");
+			Assert.Equal(200, (int)none.StatusCode);
+			Assert.Contains("var _adname = '';", Site.Text(none));
+		}
+		finally
+		{
+			System.IO.File.WriteAllBytes(ads, shipped);
+		}
 	}
 
 	[Fact]
@@ -98,6 +113,11 @@ public class ForumPagesTests
 		Assert.Equal(topic, items[0]["title"].InnerText);
 		Assert.Equal("内容]]>后文", items[0]["description"].InnerText);
 		Assert.EndsWith("/bbs/topic.aspx?tid=" + conn.GetScalar("Select T_Id From BBS_Topic Where T_Title = '" + topic + "'"), items[0]["link"].InnerText);
+
+		// A query value holding a slash and an ampersand changes no link.
+		feed.Load(new MemoryStream(new Site().Send("bbs/rss.aspx?bid=" + bid + "&from=/bbs/").Content.ReadAsByteArrayAsync().Result));
+		Assert.EndsWith("/bbs/topic.aspx?tid=" + conn.GetScalar("Select T_Id From BBS_Topic Where T_Title = '" + topic + "'"), feed.SelectSingleNode("/rss/channel/item/link").InnerText);
+		Assert.EndsWith("/bbs/board.aspx?bid=" + bid, feed.SelectSingleNode("/rss/channel/link").InnerText);
 
 		feed.Load(new MemoryStream(new Site().Send("bbs/rss.aspx").Content.ReadAsByteArrayAsync().Result));
 		Assert.Equal("论坛最新主题", feed.SelectSingleNode("/rss/channel/title").InnerText);

@@ -61,7 +61,7 @@ public class HelperTests
 	public void ClsOperationMakesNumbersDatesAndText()
 	{
 		var op = new Cls_Operation();
-		Assert.Matches("^[0-8]{6}$", op.GetRandNumber(6, "NUM"));
+		Assert.Matches("^[0-9]{6}$", op.GetRandNumber(6, "NUM"));
 		string stamp = op.GetDateTime();
 		Assert.Matches("^[0-9]+$", stamp);
 		Assert.StartsWith(stamp.Substring(0, 6), op.GetRandNumber(3, "DATE"));
@@ -108,12 +108,24 @@ public class HelperTests
 		Assert.Equal("http://127.0.0.1/list.aspx?page=11", links[0].NavigateUrl);
 		Assert.Equal("http://127.0.0.1/list.aspx?page=13", links.Last().NavigateUrl);
 
+		// Links keep the query but not the old page value, also when that is the only one.
+		Web.Request("list.aspx", "page=2");
+		table = new Table();
+		pages = Cls_Operation.PageBar(Numbers(25), "n", table, 2, 1);
+		Assert.Equal(1, pages.CurrentPageIndex);
+		Assert.Equal("http://127.0.0.1/list.aspx?page=3", Links(table).Last().NavigateUrl);
+		Web.Request("list.aspx", "page=x");
+		Assert.Equal(0, Cls_Operation.PageBar(Numbers(25), "n", new Table(), 2, 1).CurrentPageIndex);
+
 		Web.Request("list.aspx");
 		table = new Table();
 		Cls_Operation.PageBar(Numbers(0), "n", table, 2, 1);
 		links = Links(table);
 		Assert.False(links.First().Enabled);
 		Assert.False(links.Last().Enabled);
+		table = new Table();
+		Cls_Operation.PageBar(Numbers(25), "n", table, 2, 1);
+		Assert.Equal("http://127.0.0.1/list.aspx?page=2", Links(table).Last().NavigateUrl);
 	}
 
 	[Fact]
@@ -153,13 +165,15 @@ public class HelperTests
 		Assert.Equal("1024*768", Doadmin.GetScreen());
 		Assert.Equal("Windows XP", Doadmin.GetOS());
 		Assert.Equal("en-US", Doadmin.GetLAN());
-		new Connection().ExecSql("Insert Into ip (ips, ipe, address) Values ('1721650', '1721660', '内网 地址')");
+		// 172.16.5.9 lies between 172.16.5.0 and 172.16.5.10 once each part has three digits.
+		new Connection().ExecSql("Insert Into ip (ips, ipe, address) Values ('172016005000', '172016005010', '内网 地址')");
 		Assert.Equal("内网 地址", Doadmin.GetArear());
 
 		Web.Request("shop/item.aspx", headers: Headers("Via", "proxy", "X-Forwarded-For", "5.6.7.8", "User-Agent", "Something/1.0"), address: "10.0.0.7");
 		Assert.Equal("5.6.7.8", Doadmin.GetRealIP());
 		Assert.Equal("10.0.0.7", Doadmin.GetPreUrl());
 		Assert.Equal("其他", Doadmin.GetOS());
+		Assert.Equal("", Doadmin.GetLAN());
 
 		string file = Path.GetTempFileName();
 		Assert.True(Doadmin.FilePicDelete(file));
@@ -219,6 +233,9 @@ public class HelperTests
 		string member = conn.GetScalar("Select Max(id) From MemberVIP");
 		new Task.FUNC().MemberIntegral(member, 30);
 		Assert.Equal(new[] { "120", "2" }, conn.GetColumns("Select Integral, vipright From MemberVIP Where id = " + member));
+		conn.ExecSql("Update MemberVIP Set Integral = 65530 Where id = " + member);
+		new Task.FUNC().MemberIntegral(member, 30);
+		Assert.Equal(new[] { "65560", "1311" }, conn.GetColumns("Select Integral, vipright From MemberVIP Where id = " + member));
 	}
 
 	class UploadPage : System.Web.UI.Page

@@ -115,6 +115,20 @@ public class SoldatiaTests
 		Assert.Contains("<a href=\"list.aspx?page=20\" target=\"_self\" class=\"page\">20</a>", pager.PageStr);
 		Assert.Contains("10/20 页", pager.PageStr);
 
+		// Without a Url the links are the page's own path with the pager's values, whatever the
+		// request's query holds.
+		Web.Request("bbs/list.aspx", "page=2&q=it's");
+		pager = new Pager { Total = 95, PageSize = 10 };
+		pager.Calculate();
+		pager.InitPager();
+		Assert.Equal(2, pager.CurrentPage);
+		Assert.Contains("<a href=\"/bbs/list.aspx?total=95&page=3\" target=\"_self\" class=\"page\">下一页</a>", pager.PageStr);
+		Assert.Contains("sUrl='/bbs/list.aspx?total=95&page={p}';", pager.PageStr);
+		pager = new Pager { Total = 95, PageSize = 10 };
+		pager.Calculate();
+		pager.InitAjaxPager();
+		Assert.DoesNotContain("it's", pager.PageStr);
+
 		pager = new Pager { Total = 30, PageSize = 10, Url = "list.aspx?page={p}" };
 		pager.Calculate(2);
 		pager.SetItem("divid", "topics");

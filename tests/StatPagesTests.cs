@@ -22,6 +22,24 @@ public class StatPagesTests
 	static void Visit(string ip, string source, DateTime when) =>
 		Assert.True(new Connection().ExecSql("Insert Into Stat_Details (S_SerialNumber, S_IP, S_SourceUrl, S_VisitUrl, S_VisitDate) Values ('sn" + ip + "', '" + ip + "', '" + source + "', 'http://127.0.0.1/stat/default.aspx', '" + when + "')"));
 
+	// A page run in-process that holds the counter control, as stat/default.aspx does.
+	class HostPage : System.Web.UI.Page
+	{
+		readonly System.Web.UI.Control control;
+
+		public HostPage(System.Web.UI.Control control) => this.control = control;
+
+		protected override void OnInit(EventArgs e)
+		{
+			Controls.Add(control);
+			base.OnInit(e);
+		}
+
+		protected override void Render(System.Web.UI.HtmlTextWriter writer)
+		{
+		}
+	}
+
 	static string Field(string file, string name) => Regex.Match(File.ReadAllText(Path.Combine(Chart, file)), "&" + name + "=([^&]*)&").Groups[1].Value;
 
 	[Fact]
@@ -51,6 +69,14 @@ public class StatPagesTests
 		var analysis = new Connection().GetDataTable("Select S_PV, S_UV, S_IP, S_Date From Stat_Analysis");
 		Assert.Equal(1, analysis.Rows.Count);
 		Assert.Equal(new object[] { 2, 1, 1, DateTime.Today }, analysis.Rows[0].ItemArray);
+
+		// Yesterday's IP figure counts addresses: one address seen under two serial numbers is one.
+		Visit("10.0.0.9", "直接输入", DateTime.Now.AddDays(-1));
+		Assert.True(new Connection().ExecSql("Update Stat_Details Set S_SerialNumber = 'other' Where S_Id = (Select Max(S_Id) From Stat_Details)"));
+		Visit("10.0.0.9", "直接输入", DateTime.Now.AddDays(-1));
+		var counter = new elvidex.web.Stat { Type = "text3" };
+		new HostPage(counter).ProcessRequest(Web.Request("stat/default.aspx", headers: new System.Collections.Generic.Dictionary<string, string> { ["User-Agent"] = "Mozilla/5.0 (X11; Linux x86_64)", ["Accept-Language"] = "zh-CN" }));
+		Assert.Contains("昨日IP[1] | 昨日PV[2]", counter.OutStr);
 	}
 
 	[Fact]
@@ -74,8 +100,8 @@ public class StatPagesTests
 		Assert.Contains("<tr id=\"month\"><td>本月</td><td>" + month + "</td>", html);
 		Assert.Contains("<tr id=\"total\"><td>总计</td><td>21</td><td>8</td><td>6</td></tr>", html);
 		Assert.Contains("<tr id=\"average\"><td>日均</td><td>" + 21 / days + "</td>", html);
-		// The highest day: today's row and the one a year ago share a day of the month, 5 + 9.
-		Assert.Contains("<tr id=\"highest\"><td>最高</td><td>14</td>", html);
+		// The highest day is the row of a year ago; today's row shares only its day of the month.
+		Assert.Contains("<tr id=\"highest\"><td>最高</td><td>9</td>", html);
 		Assert.Contains("<iframe src=\"chart/hour_analysis.txt\"></iframe>", html.Substring(html.IndexOf("</table>")));
 
 		var labels = Field("hour_analysis.txt", "x_labels").Split(',');
@@ -83,6 +109,22 @@ public class StatPagesTests
 		Assert.Equal(DateTime.Now.Hour.ToString(), labels[23]);
 		Assert.Equal("2", Field("hour_analysis.txt", "values").Split(',')[23]);
 		Assert.Equal("10", Field("hour_analysis.txt", "y_max"));
+
+		// On the day that statistics start the averages are over that one day.
+		var context = Web.Request("stat/admin/stat_survey.aspx");
+		var settings = new soldatia.Config("../admin.config");
+		settings["StatDateTime"] = today.ToString("yyyy-MM-dd");
+		try
+		{
+			var survey = new elvidex.admin.Stat_Survey();
+			survey.ProcessRequest(context);
+			Assert.Equal(0, survey.Stat_Days);
+			Assert.Equal(21, survey.iAvgdayPV);
+		}
+		finally
+		{
+			settings.RemoveSelfCache();
+		}
 	}
 
 	[Fact]
@@ -91,6 +133,8 @@ public class StatPagesTests
 		DateTime today = DateTime.Today;
 		Analysis(today, 5, 3, 2);
 		Analysis(today.AddYears(-2), 40, 20, 10);
+		// This month a year ago stays out of the month chart.
+		Analysis(new DateTime(today.Year - 1, today.Month, DateTime.DaysInMonth(today.Year - 1, today.Month)), 7, 7, 7);
 		var response = new Site().Send("stat/admin/flow_analysis.aspx");
 		Assert.Equal(200, (int)response.StatusCode);
 		string html = Site.Text(response);

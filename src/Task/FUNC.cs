@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using obnoro;
 using soldatia;
 using System.Web;
@@ -48,16 +49,16 @@ namespace Task
 		//任务查询计数
 		public void TaskViewCallNum(string id)
 		{
-			CDatabase.DBUpdate("update taksinfo set callnum=callnum+1 where id=" + id);
+			CDatabase.DBUpdate("update taksinfo set callnum=callnum+1 where id=@id", new SqlParameter("@id", id));
 		}
 		//操作会员积分(ID,增减积分)升级
 		public void MemberIntegral(string id, int i)
 		{
-			CDatabase.DBUpdate("update MemberVIP set Integral=Integral+" + i + " where id=" + id.ToString());
+			CDatabase.DBUpdate("update MemberVIP set Integral=Integral+" + i + " where id=@id", new SqlParameter("@id", id));
 			int j = 0;
-			j = Convert.ToUInt16(CDatabase.DBReadData("select integral from membervip where id=" + id.ToString()));
+			j = Convert.ToInt32(CDatabase.DBReadData("select integral from membervip where id=@id", new SqlParameter("@id", id)));
 			j = j / 50;
-			CDatabase.DBUpdate("update MemberVIP set vipright=" + j + " where id=" + id.ToString());
+			CDatabase.DBUpdate("update MemberVIP set vipright=" + j + " where id=@id", new SqlParameter("@id", id));
 		}
 		//会员等级viptype
 		public static string viptype(int type)

@@ -23,7 +23,8 @@ namespace drameza
 		{
 			// The port is added only when it is not 80; the scheme is always written as http.
 			string url = "http://" + Context.Request.Url.Host.ToLower() + ( 80 == Context.Request.Url.Port ? string.Empty : ":" + Context.Request.Url.Port.ToString()) + Fetch.RawUrl;
-			_url = url.Substring(0,url.LastIndexOf("/") + 1);
+			// The folder of the page, taken from the address before its query string.
+			_url = url.Substring(0,url.Split('?')[0].LastIndexOf("/") + 1);
 			// A missing or non-numeric bid gives -1, which means the whole site feed.
 			if( RegExp.IsNumeric( Fetch.Get("bid") ))
 			{
@@ -40,7 +41,7 @@ namespace drameza
 			// A "]]>" inside the content would end the CDATA early, so it is split across two
 			// CDATA sections.
 			Response.Write("\t\t\t<description><![CDATA[" + (description ?? string.Empty).Replace("]]>", "]]]]><![CDATA[>") + "]]></description>\r\n");
-			Response.Write("\t\t\t<link>" + _url + "topic.aspx?tid=" + topicid + "</link>\r\n");
+			Response.Write("\t\t\t<link>" + Text.TextEncode(_url + "topic.aspx?tid=" + topicid) + "</link>\r\n");
 			Response.Write("\t\t</item>\r\n");
 		}
 

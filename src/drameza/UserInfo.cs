@@ -83,9 +83,9 @@ namespace drameza
 				_username=dr["vipusername"].ToString();
 				_power=Convert.ToInt32(dr["vipright"]);
 				_status=dr["vipstatus"].ToString();
-				_joindate=Convert.ToDateTime(dr["addtime"]);
+				_joindate=(dr["addtime"]==DBNull.Value)?_joindate:Convert.ToDateTime(dr["addtime"]);
 				_degree=(int)dr["logintimes"];
-				_lastlogindate=Convert.ToDateTime(dr["enddate"]);
+				_lastlogindate=(dr["enddate"]==DBNull.Value)?_lastlogindate:Convert.ToDateTime(dr["enddate"]);
 				_lastloginip=dr["loginIP"].ToString();
 				_topiccount=new obnoro.Connection().GetiScalar("Select Count(*) As Counts From BBS_Topic Where T_IsDelete = 0 And T_UserName = '"+SqlEscape(dr["vipusername"].ToString())+"'");
 				_replycount=new obnoro.Connection().GetiScalar("Select Count(*) As Counts From BBS_Reply Where R_UserName = '"+SqlEscape(dr["vipusername"].ToString())+"'");
@@ -96,7 +96,7 @@ namespace drameza
 				_zipcode=dr["post"].ToString();
 				_email=dr["vipemail"].ToString();
 				_face=dr["vipface"].ToString();
-				_birthday=Convert.ToDateTime(dr["vipBirthday"]);
+				_birthday=(dr["vipBirthday"]==DBNull.Value)?_birthday:Convert.ToDateTime(dr["vipBirthday"]);
 				_qq=dr["vipqq"].ToString();
 				_signed=dr["vipsigned"].ToString();
 				_telephone=dr["Telephone"].ToString();
@@ -114,7 +114,11 @@ namespace drameza
 				dr.Delete();
 				dt.Dispose();
 			}
-			catch{}
+			catch
+			{
+				//会员不存在或资料读取失败时不保留读了一半的资料
+				Clear();
+			}
 		}
 
 		public void Clear()

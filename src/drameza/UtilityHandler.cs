@@ -78,7 +78,7 @@ namespace drameza
 			
 			strForumBar += "\r\n\t<script type=\"text/javascript\" src=\"scripts/popmenu.js\"></script>";
 			strForumBar += "\r\n\t<script type=\"text/javascript\">\r\n\t<!--";
-			strForumBar += "\r\n\tvar boardid = " + boardid + ";";
+			strForumBar += "\r\n\tvar boardid = " + (int.TryParse(boardid, out bid) ? bid : 0) + ";";
 			strForumBar += "\r\n\tvar boardList = {";
 
 			Connection conn = new Connection();
@@ -87,13 +87,13 @@ namespace drameza
 			{
 				for (int i = 0; i < dataFields.Rows.Count; i++)
 				{
-					strForumBar += "'" + dataFields.Rows[i]["B_Id"].ToString() + "':{'BoardId':" + dataFields.Rows[i]["B_Id"].ToString() + ",'Depth':0,'BoardType':'" + dataFields.Rows[i]["B_Text"].ToString() + "','ParentId':" + dataFields.Rows[i]["B_Pid"].ToString() + ",'urlpath':'board.aspx?bid=" + dataFields.Rows[i]["B_Id"].ToString() + "'},";
+					strForumBar += "'" + dataFields.Rows[i]["B_Id"].ToString() + "':{'BoardId':" + dataFields.Rows[i]["B_Id"].ToString() + ",'Depth':0,'BoardType':'" + HttpUtility.JavaScriptStringEncode(dataFields.Rows[i]["B_Text"].ToString()) + "','ParentId':" + dataFields.Rows[i]["B_Pid"].ToString() + ",'urlpath':'board.aspx?bid=" + dataFields.Rows[i]["B_Id"].ToString() + "'},";
 					DataTable Depth1Fields = conn.GetDataTable("Select * From BBS_Board Where B_IsHidden = 0 And B_Pid = " + dataFields.Rows[i]["B_Id"].ToString() + " Order By B_Orders Asc");
 					if(Depth1Fields.Rows.Count > 0)
 					{
 						for (int j = 0; j < Depth1Fields.Rows.Count; j++)
 						{
-							strForumBar += "'" + Depth1Fields.Rows[j]["B_Id"].ToString() + "':{'BoardId':" + Depth1Fields.Rows[j]["B_Id"].ToString() + ",'Depth':1,'BoardType':'" + Depth1Fields.Rows[j]["B_Text"].ToString() + "','ParentId':" + Depth1Fields.Rows[j]["B_Pid"].ToString() + ",'urlpath':'board.aspx?bid=" + Depth1Fields.Rows[j]["B_Id"].ToString() + "'},";
+							strForumBar += "'" + Depth1Fields.Rows[j]["B_Id"].ToString() + "':{'BoardId':" + Depth1Fields.Rows[j]["B_Id"].ToString() + ",'Depth':1,'BoardType':'" + HttpUtility.JavaScriptStringEncode(Depth1Fields.Rows[j]["B_Text"].ToString()) + "','ParentId':" + Depth1Fields.Rows[j]["B_Pid"].ToString() + ",'urlpath':'board.aspx?bid=" + Depth1Fields.Rows[j]["B_Id"].ToString() + "'},";
 						}
 					}
 					Depth1Fields.Dispose();
@@ -143,7 +143,7 @@ namespace drameza
 		// 根据具体的论坛判断当前用户身份,版主身份优先
 		public static int UserIdentity(string boardid)
 		{
-			if(new UserInfo().Power == 1 && GetBoardMaster(boardid).ToLower().Contains(SessionState.GetString("username").ToLower()))
+			if(new UserInfo().Power == 1 && Array.IndexOf(GetBoardMaster(boardid).ToLower().Split('|'), SessionState.GetString("username").ToLower()) >= 0)
 			{
 				return 1;
 			}
@@ -263,7 +263,7 @@ namespace drameza
                 markpic + "\" /><input type=\"hidden\" name=\"__Prompt_Message__\" value=\"" + hc.Server.HtmlEncode(message) + "\" /><input type=\"hidden\" name=\"__Prompt_Title__\" value=\"" +
 				hc.Server.HtmlEncode(title) + "\" /><input type=\"hidden\" name=\"__Prompt_Links__\" value=\"" + hc.Server.HtmlEncode(links) + "\" /><input type=\"hidden\" name=\"__Prompt_AutoJump__\" value=\"" +
 				hc.Server.HtmlEncode(autojump) + "\" /><input type=\"hidden\" name=\"__Prompt_IsShowBack__\" value=\"" + Convert.ToUInt32(showback) + "\" /><input type=\"hidden\" name=\"__Prompt_Referer__\" value=\"" +
-				Fetch.UrlReferrer + "\" /></form><script type=\"text/javascript\">var sForm = document.forms[\"prompt\"];if(!sForm){ sForm = document.prompt; }sForm.submit();</script></body></html>";
+				hc.Server.HtmlEncode(Fetch.UrlReferrer) + "\" /></form><script type=\"text/javascript\">var sForm = document.forms[\"prompt\"];if(!sForm){ sForm = document.prompt; }sForm.submit();</script></body></html>";
 			hc.Response.Clear();
 			Fetch.Trace(strResult);
 			Fetch.End();

@@ -71,10 +71,10 @@ namespace drameza
                 }
             }
 
-            //去除提取内容后的最后字符"|"
-            adname = adname.Substring(0, adname.LastIndexOf("|"));
-            advalue = advalue.Substring(0, advalue.LastIndexOf("|"));
-            adlinkurl = adlinkurl.Substring(0, adlinkurl.LastIndexOf("|"));
+            //去除提取内容后的最后字符"|"，文件中没有广告时为空
+            adname = adname?.Substring(0, adname.LastIndexOf("|"));
+            advalue = advalue?.Substring(0, advalue.LastIndexOf("|"));
+            adlinkurl = adlinkurl?.Substring(0, adlinkurl.LastIndexOf("|"));
 
             string htmlcode = null;     //用于输出的html内容
             htmlcode += "\r\n<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Transitional//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd\">";
@@ -86,11 +86,11 @@ namespace drameza
             htmlcode += "\r\n<div id=\"content\"></div>";
             htmlcode += "\r\n<script type=\"text/javascript\">";
             htmlcode += "\r\n<!--";
-            htmlcode += "\r\nvar _adname = '" + adname + "';";                  //广告名称，与文件中对应关系
+            htmlcode += "\r\nvar _adname = '" + System.Web.HttpUtility.JavaScriptStringEncode(adname) + "';";                  //广告名称，与文件中对应关系
             htmlcode += "\r\nvar adname = _adname.split(\"|\")";                //按"|"分割并存入数组中
-            htmlcode += "\r\nvar _advalue = '" + advalue + "';";               //广告地址
+            htmlcode += "\r\nvar _advalue = '" + System.Web.HttpUtility.JavaScriptStringEncode(advalue) + "';";               //广告地址
             htmlcode += "\r\nvar advalue = _advalue.split(\"|\")";              //按"|"分割并存入数组中
-            htmlcode += "\r\nvar _adlinkurl = '" + adlinkurl + "';";            //连接地址
+            htmlcode += "\r\nvar _adlinkurl = '" + System.Web.HttpUtility.JavaScriptStringEncode(adlinkurl) + "';";            //连接地址
             htmlcode += "\r\nvar adlinkurl = _adlinkurl.split(\"|\")";          //按"|"分割并存入数组中
             htmlcode += "\r\nvar swfwidth = 468;";                              //广告宽
             htmlcode += "\r\nvar swfheight = 60;";                              //广告高

@@ -54,12 +54,13 @@ namespace obnoro
 			{
 				this.OpenMainConn();
 				SqlCommand Command = new SqlCommand(strSql, this.MainConn);
-				SqlDataReader Reader = Command.ExecuteReader();
+				SqlDataReader Reader = Command.ExecuteReader(CommandBehavior.CloseConnection);
 				Command.Dispose();
 				return Reader;
 			}
 			catch
 			{
+				this.CloseMainConn();
 				return null;
 			}
 		}
@@ -172,12 +173,13 @@ namespace obnoro
 			{
                 this.OpenConn();
 				SqlCommand Command = new SqlCommand(strSql, this.Conn);
-				SqlDataReader Reader = Command.ExecuteReader();
+				SqlDataReader Reader = Command.ExecuteReader(CommandBehavior.CloseConnection);
 				Command.Dispose();
 				return Reader;
 			}
 			catch
 			{
+				this.CloseConn();
 				return null;
 			}
 		}

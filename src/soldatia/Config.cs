@@ -54,7 +54,8 @@ namespace soldatia
 						new Terminator().Throw("配置文件 " + _prefix + _filename + " 不存在或访问被拒绝。");
 					}			
 				}
-				_hashtable = new Hashtable();
+				//读完整个文件后才换下正在使用的表，其他请求不会读到填了一半的表
+				Hashtable _table = new Hashtable();
 				XmlTextReader xtr = null;   //Xml读取类
 				try {
 					string _key = null;
@@ -66,8 +67,8 @@ namespace soldatia
 					while ( xtr.Read() ) {
 						if ( 3 == xtr.Depth && XmlNodeType.EndElement == xtr.NodeType && "Item" == xtr.Name ) {
 							//写入完整的一对键名、键值
-							if ( !_hashtable.ContainsKey(_key) ) {
-								_hashtable.Add(_key, _value);
+							if ( !_table.ContainsKey(_key) ) {
+								_table.Add(_key, _value);
 							}
 						} else if ( 4 == xtr.Depth && xtr.IsStartElement() ) {
 							if ( "Name" == xtr.Name ) {
@@ -83,6 +84,7 @@ namespace soldatia
 						xtr = null;
 					}
 				}
+				_hashtable = _table;
                 Caching.Set(ConfigFilePath, _hashtable, new CacheDependency(ConfigFilePath), DateTime.Now.AddSeconds(12));	//以绝对过期方式插入缓存，十二秒后过期
 			}
 		}
@@ -131,8 +133,8 @@ namespace soldatia
 						_settings = new Config();
 						return _settings;
 					}
+					_settings.Initialize();
 				}
-				_settings.Initialize();
 				return _settings;
 			}
 		}

@@ -116,17 +116,17 @@ namespace soldatia {
 			for (int i = 0; i < lp.Length; i += 2) {
 				objGraphics.DrawLine(p, lp[i], lp[i + 1]);
 			}
+			p.Dispose();
 
 			string str = "";
 			for (int i = 0; i < codeLength; i++) {
 				str += _checktext[SecureNext(_checktext.Length)].ToString();
 			}
 
+			// Each character gets a colour that no earlier character has.
 			string[] co = new string[codeLength + 1];
 			for (int i = 0; i < codeLength; ) {
 				string s = bulre[r.Next(0, bulre.Length)];
-				co[i] = s;
-				i++;
 
 				for (int c = 0; c < co.Length; c++) {
 					if (co[c] == s) break;
@@ -252,25 +252,24 @@ namespace soldatia {
 				if (f) suspendy = r.Next(15, _height - 35);
 				else suspendy = r.Next(0, _height - 45);
 
-				objGraphics.DrawString(b[i].ToString()
-				  , new System.Drawing.Font(_fontFamily, (float)fontsizes, GetFontStyle())
-				  , new SolidBrush(System.Drawing.ColorTranslator.FromHtml(co[i]))
-				  , (float)cl, suspendy);
+				using (System.Drawing.Font font = new System.Drawing.Font(_fontFamily, (float)fontsizes, GetFontStyle()))
+				using (SolidBrush brush = new SolidBrush(System.Drawing.ColorTranslator.FromHtml(co[i])))
+					objGraphics.DrawString(b[i].ToString(), font, brush, (float)cl, suspendy);
 			}
 			
 
 			if (ModeType == 2) {
-				objGraphics.DrawString("输入图中出现的"
-				   , new System.Drawing.Font("宋体", 9, FontStyle.Regular)
-				   , new SolidBrush(System.Drawing.ColorTranslator.FromHtml("#008000")), (float)4, f ? 2 : (float)_height - 16);
+				using (System.Drawing.Font font = new System.Drawing.Font("宋体", 9, FontStyle.Regular))
+				using (SolidBrush brush = new SolidBrush(System.Drawing.ColorTranslator.FromHtml("#008000")))
+					objGraphics.DrawString("输入图中出现的", font, brush, (float)4, f ? 2 : (float)_height - 16);
 
-				objGraphics.DrawString(tmesg
-				   , new System.Drawing.Font("宋体", 9, FontStyle.Regular)
-				   , new SolidBrush(System.Drawing.ColorTranslator.FromHtml("#FF0000")), (float)90, f ? 2 : _height - 16);
+				using (System.Drawing.Font font = new System.Drawing.Font("宋体", 9, FontStyle.Regular))
+				using (SolidBrush brush = new SolidBrush(System.Drawing.ColorTranslator.FromHtml("#FF0000")))
+					objGraphics.DrawString(tmesg, font, brush, (float)90, f ? 2 : _height - 16);
 			} else if (ModeType == 3) {
-				objGraphics.DrawString(tmesg
-				   , new System.Drawing.Font("宋体", 9, FontStyle.Regular)
-				   , new SolidBrush(System.Drawing.ColorTranslator.FromHtml("#FF0000")), (float)6, f ? 2 : _height - 16);
+				using (System.Drawing.Font font = new System.Drawing.Font("宋体", 9, FontStyle.Regular))
+				using (SolidBrush brush = new SolidBrush(System.Drawing.ColorTranslator.FromHtml("#FF0000")))
+					objGraphics.DrawString(tmesg, font, brush, (float)6, f ? 2 : _height - 16);
 			}
 
 			objGraphics.Dispose();
@@ -340,7 +339,8 @@ namespace soldatia {
 		private void Page_Load(object sender, System.EventArgs e) {
 			FillImageProperties();
 			Response.ContentType = "image/Jpeg";
-			GetneralCodeImage().Save(Response.OutputStream, ImageFormat.Jpeg);
+			using (Bitmap image = GetneralCodeImage())
+				image.Save(Response.OutputStream, ImageFormat.Jpeg);
 		}
 		#region 属性
 		private int _fontSize = 22;

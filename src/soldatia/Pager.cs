@@ -49,7 +49,7 @@ public class Pager {
 	public void InitPager(){
 		string s=null;
 		if(_url==null){
-			_url = System.Web.HttpContext.Current.Request.RawUrl+QueryString+"page={p}";
+			_url = System.Web.HttpContext.Current.Request.FilePath+QueryString+"page={p}";
 		}else{
 			string[] arrurl=_url.Split('?');
 			if(arrurl.Length>=2)_url = arrurl[0]+"?"+arrurl[arrurl.Length-1];
@@ -101,13 +101,13 @@ public class Pager {
             s = string.Concat(s, "\r\n\t\t <span class=\"page\"><input type=\"text\" id=\"iPage\" value=\"", _currentPage.ToString(), "\" size=\"3\" style=\"border:0px;\" onkeydown=\"GotoPage('", _target, "');\" /></span>\r\n\t\t<input type=\"button\" value=\"Go\" onclick=\"OnGoto('", _target, "')\" name=\"go\" class=\"page\" />");
             s = string.Concat(s, "\r\n\t\t <span class=\"page\">总记录:", _total.ToString(), "</span> <span class=\"page\">每页:", _pagesize.ToString(), "</span><span class=\"page\">总页数:", _maxpage.ToString(), "</span>\r\n\t");
 		}
-		s = s + "<input type=\"hidden\" id=\"sUrl\" name=\"sUrl\" value=\"" + _url + "\">\r\n\t<script type=\"text/javascript\" language=\"javascript\">sUrl='" + _url + "';</script>\r\n\t";
+		s = s + "<input type=\"hidden\" id=\"sUrl\" name=\"sUrl\" value=\"" + System.Web.HttpUtility.HtmlAttributeEncode(_url) + "\">\r\n\t<script type=\"text/javascript\" language=\"javascript\">sUrl='" + System.Web.HttpUtility.JavaScriptStringEncode(_url) + "';</script>\r\n\t";
 		_pagestr = s;
 	}
 	public void InitAjaxPager(){
 		string s=null;
 		if(_url==null){
-			_url = System.Web.HttpContext.Current.Request.RawUrl+QueryString+"page={p}";
+			_url = System.Web.HttpContext.Current.Request.FilePath+QueryString+"page={p}";
 		}else{
 			string[] arrurl=_url.Split('?');
 			if(arrurl.Length>=2)_url = arrurl[0]+"?"+arrurl[arrurl.Length-1];
@@ -157,7 +157,7 @@ public class Pager {
 			}
             s = string.Concat(s, "\r\n\t\t <span class=\"page\">总记录:", _total.ToString(), "</span> <span class=\"page\">每页:", _pagesize.ToString(), "</span><span class=\"page\">总页数:", _maxpage.ToString(), "</span>\r\n\t");
 		}
-		s = s + "<input type=\"hidden\" id=\"sUrl\" name=\"sUrl\" value=\"" + _url + "\">\r\n\t<script type=\"text/javascript\" language=\"javascript\">sUrl='" + _url + "';</script>\r\n\t";
+		s = s + "<input type=\"hidden\" id=\"sUrl\" name=\"sUrl\" value=\"" + System.Web.HttpUtility.HtmlAttributeEncode(_url) + "\">\r\n\t<script type=\"text/javascript\" language=\"javascript\">sUrl='" + System.Web.HttpUtility.JavaScriptStringEncode(_url) + "';</script>\r\n\t";
 		_pagestr = s;
 	}
 	public void SetItem(string name, object value){

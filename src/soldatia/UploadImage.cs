@@ -54,7 +54,7 @@ namespace soldatia
         /// </summary>
         public static void MakeThumbnail(string originalImagePath, string thumbnailPath, int width, int height, string mode)
         {
-            Image originalImage = Image.FromFile(originalImagePath);
+            using Image originalImage = Image.FromFile(originalImagePath);
             int towidth = width;
             int toheight = height;
             int ow = originalImage.Width;
@@ -140,8 +140,7 @@ namespace soldatia
         /// </summary>
         public string Save()
         {
-            Image img;
-            img = Image.FromStream(file.InputStream);
+            using Image img = Image.FromStream(file.InputStream);
             string ads = Config.Settings["LogoPathW"];
             string ads1 = Config.Settings["LogoPathH"];
             int oldW;
@@ -192,8 +191,8 @@ namespace soldatia
                                 viewH = oldH;
                             }
                             // Convert.ToInt32 on a float rounds to nearest, with ties to even.
-                            Bitmap changeIntoBitMap = new Bitmap(Convert.ToInt32(viewW), Convert.ToInt32(viewH));
-                            Graphics graphics = Graphics.FromImage(changeIntoBitMap);
+                            using Bitmap changeIntoBitMap = new Bitmap(Convert.ToInt32(viewW), Convert.ToInt32(viewH));
+                            using Graphics graphics = Graphics.FromImage(changeIntoBitMap);
                             graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.High;
                             graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
                             graphics.DrawImage(img, 0, 0, Convert.ToInt32(viewW), Convert.ToInt32(viewH));
@@ -269,14 +268,14 @@ namespace soldatia
                 logopath = ads;
                 // The logo file is taken from the LogoPath setting.
                 logopath = Config.Settings["LogoPath"];
-                Bitmap changeIntoBitMap = new Bitmap(Convert.ToInt32(zoomW), Convert.ToInt32(zoomH));
-                Graphics graphics = Graphics.FromImage(changeIntoBitMap);
+                using Bitmap changeIntoBitMap = new Bitmap(Convert.ToInt32(zoomW), Convert.ToInt32(zoomH));
+                using Graphics graphics = Graphics.FromImage(changeIntoBitMap);
                 graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.High;
                 graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
                 graphics.DrawImage(img, 0, 0, Convert.ToInt32(zoomW), Convert.ToInt32(zoomH));
                 if (add == 1)
                 {
-                    Image image = Image.FromFile(Fetch.MapPath(logopath));
+                    using Image image = Image.FromFile(Fetch.MapPath(logopath));
                     float width;
                     float height;
                     width = image.Width;
@@ -331,7 +330,9 @@ namespace soldatia
                     graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.High;
                     graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
                     // With this Font constructor, size is in points.
-                    graphics.DrawString(text, new System.Drawing.Font(font, size), new SolidBrush(color), Convert.ToInt32(wandhm[0]), Convert.ToInt32(wandhm[1]));
+                    using (System.Drawing.Font textfont = new System.Drawing.Font(font, size))
+                    using (SolidBrush brush = new SolidBrush(color))
+                        graphics.DrawString(text, textfont, brush, Convert.ToInt32(wandhm[0]), Convert.ToInt32(wandhm[1]));
                     changeIntoBitMap.Save(Mappath(path), System.Drawing.Imaging.ImageFormat.Jpeg);
                 }
                 else
@@ -358,7 +359,7 @@ namespace soldatia
                 colorstring = colorstring.TrimStart(new Char[] { '#' });
             }
 
-            // Execution continues here after Prompt returns.
+            // Prompt ends the response, so a served request does not go on to parse the code.
             if (!(colorstring.Length == 6))
             {
                 drameza.UtilityHandler.Prompt("非法的颜色代码");

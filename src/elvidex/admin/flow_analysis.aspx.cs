@@ -14,10 +14,10 @@ namespace elvidex.admin
         //页面载入时发生的事件。
         protected void Page_Load(object sender, EventArgs e)
         {
-            // Each call writes one chart file: days of the last month, months of the last year,
-            // and every year on record.
+            // Each call writes one chart file: days of the last month, the twelve months up to
+            // this one, and every year on record.
             SaveFluxData("Select Sum(S_PV),Sum(S_UV),Sum(S_IP),DatePart(day, S_Date) As Sums From Stat_Analysis Where S_Date > '" + DateTime.Now.AddMonths(-1) + "' Group By DatePart(day, S_Date),DatePart(month, S_Date),DatePart(year, S_Date)", "chart/day_analysis.txt", "day");                                    
-            SaveFluxData("Select Sum(S_PV),Sum(S_UV),Sum(S_IP),DatePart(month, S_Date) As Sums From Stat_Analysis Where S_Date > '" + DateTime.Now.AddYears(-1) + "' Group By DatePart(month, S_Date),DatePart(year, S_Date)", "chart/month_analysis.txt", "month");
+            SaveFluxData("Select Sum(S_PV),Sum(S_UV),Sum(S_IP),DatePart(month, S_Date) As Sums From Stat_Analysis Where S_Date >= '" + new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1).AddMonths(-11) + "' Group By DatePart(month, S_Date),DatePart(year, S_Date)", "chart/month_analysis.txt", "month");
             SaveFluxData("Select Sum(S_PV),Sum(S_UV),Sum(S_IP),DatePart(year, S_Date) As Sums From Stat_Analysis Group By DatePart(year, S_Date)", "chart/year_analysis.txt", "year");
         }
 

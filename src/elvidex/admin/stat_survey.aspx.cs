@@ -45,15 +45,15 @@ namespace elvidex.admin
             iTotalUV = Conn.GetiScalar("Select Sum(S_UV) As Sums From Stat_Analysis");
             iTotalIP = Conn.GetiScalar("Select Sum(S_IP) As Sums From Stat_Analysis");
             // Integer division truncates, e.g. 1000 views over 7 days gives 142. When the start
-            // date is today Stat_Days is 0 and this line throws DivideByZeroException.
-            iAvgdayPV = iTotalPV / Stat_Days;
-            iAvgdayUV = iTotalUV / Stat_Days;
-            iAvgdayIP = iTotalIP / Stat_Days;
-            // The union merges single rows with per-day-of-month sums and sorts descending, so the
-            // scalar read is taken as the highest value.
-            iHighPV = Conn.GetiScalar("Select S_PV From Stat_Analysis Union Select Sum(S_PV) From Stat_Analysis Group By DatePart(day, S_Date) Order by S_PV Desc");
-            iHighUV = Conn.GetiScalar("Select S_UV From Stat_Analysis Union Select Sum(S_UV) From Stat_Analysis Group By DatePart(day, S_Date) Order by S_UV Desc");
-            iHighIP = Conn.GetiScalar("Select S_IP From Stat_Analysis Union Select Sum(S_IP) From Stat_Analysis Group By DatePart(day, S_Date) Order by S_IP Desc");
+            // date is today Stat_Days is 0 and the average is taken over one day.
+            iAvgdayPV = iTotalPV / Math.Max(Stat_Days, 1);
+            iAvgdayUV = iTotalUV / Math.Max(Stat_Days, 1);
+            iAvgdayIP = iTotalIP / Math.Max(Stat_Days, 1);
+            // The union merges single rows with per-day sums and sorts descending, so the scalar
+            // read is taken as the highest value.
+            iHighPV = Conn.GetiScalar("Select S_PV From Stat_Analysis Union Select Sum(S_PV) From Stat_Analysis Group By DatePart(day, S_Date),DatePart(month, S_Date),DatePart(year, S_Date) Order by S_PV Desc");
+            iHighUV = Conn.GetiScalar("Select S_UV From Stat_Analysis Union Select Sum(S_UV) From Stat_Analysis Group By DatePart(day, S_Date),DatePart(month, S_Date),DatePart(year, S_Date) Order by S_UV Desc");
+            iHighIP = Conn.GetiScalar("Select S_IP From Stat_Analysis Union Select Sum(S_IP) From Stat_Analysis Group By DatePart(day, S_Date),DatePart(month, S_Date),DatePart(year, S_Date) Order by S_IP Desc");
             // Rewrites the hourly chart file on every load of this page, so the chart always
             // reflects the moment of the last visit.
             SaveHourFluxData("chart/hour_analysis.txt");

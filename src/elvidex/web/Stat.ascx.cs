@@ -121,7 +121,7 @@ namespace elvidex.web
             /* 今日ＩＰ */
             int TodayDistiIpVisit = Conn.GetiScalar("Select Count(Distinct S_IP) As Counts From Stat_Details Where Datediff(day, S_VisitDate, Getdate()) = 0");
             /* 昨日ＩＰ */
-            int YestDistiIpVisit = Conn.GetiScalar("Select Count(Distinct S_SerialNumber) As Counts From Stat_Details Where Datediff(day, S_VisitDate, Getdate()) = 1");
+            int YestDistiIpVisit = Conn.GetiScalar("Select Count(Distinct S_IP) As Counts From Stat_Details Where Datediff(day, S_VisitDate, Getdate()) = 1");
             /* 历史ＩＰ */
             int HisDistiIpVisit = Conn.GetiScalar("Select Count(Distinct S_IP) As Counts From Stat_Details");
 
