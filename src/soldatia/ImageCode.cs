@@ -83,7 +83,7 @@ namespace soldatia {
 		/// <summary>
 		/// 生成4位验证码图像，并把需输入的字符保存到会话中
 		/// </summary>
-		private Bitmap GetneralCodeImage() {
+		private Bitmap GenerateCodeImage() {
 			// Draws four characters with noise lines, then stores the expected answer in the
 			// session.
 			bool flag;
@@ -95,7 +95,7 @@ namespace soldatia {
 
 			int codeLength = 4;
 
-			string[] bulre = {
+			string[] colors = {
 					 "#666666","#003300","#009900","#330000","#333300",
 					 "#336600","#660000","#663300","#666600","#FF99FF",
 					 "#FF33FF","#CCCCFF","#CC66FF","#CC00FF","#9999FF",
@@ -107,8 +107,8 @@ namespace soldatia {
 
 			// True puts the prompt strip at the top, false at the bottom; noise lines and
 			// character heights keep clear of that strip.
-			bool f = r.Next(0, 2) == 0 ? true : false;
-			Pen p = new Pen(System.Drawing.ColorTranslator.FromHtml(bulre[r.Next(0, bulre.Length)]), 2);
+			bool f = r.Next(0, 2) == 0;
+			Pen p = new Pen(System.Drawing.ColorTranslator.FromHtml(colors[r.Next(0, colors.Length)]), 2);
 			p.DashStyle = System.Drawing.Drawing2D.DashStyle.DashDotDot;
 
 			// Points are consumed in pairs, one line per pair.
@@ -126,7 +126,7 @@ namespace soldatia {
 			// Each character gets a colour that no earlier character has.
 			string[] co = new string[codeLength + 1];
 			for (int i = 0; i < codeLength; ) {
-				string s = bulre[r.Next(0, bulre.Length)];
+				string s = colors[r.Next(0, colors.Length)];
 
 				for (int c = 0; c < co.Length; c++) {
 					if (co[c] == s) break;
@@ -162,7 +162,7 @@ namespace soldatia {
 			//产生非相同字符颜色码
 			string bo;
 			do {
-				bo = bulre[r.Next(0, bulre.Length)];
+				bo = colors[r.Next(0, colors.Length)];
 				flag = false;
 				for (int i = 0; i < co.Length; i++) {
 					if (bo == co[i]) {
@@ -187,14 +187,14 @@ namespace soldatia {
 			} else if (ModeType == 1) {
 				strevl = str;
 			} else if (ModeType == 2) {
-				bool falg = false;
+				bool found = false;
 				// Redraws the class until one is present in str; with the default pool only
 				// letters or digits can match. For "a7Kq", digits give "7" and letters give "aKq".
-				while (!falg) {
+				while (!found) {
 					switch (valnum) {
 						case 0:
 							if (System.Text.RegularExpressions.Regex.IsMatch(str, "[\u4e00-\u9fa5]+")){
-								falg = true;
+								found = true;
 								tmesg = "汉字";
 								System.Text.RegularExpressions.Match ma = System.Text.RegularExpressions.Regex.Match(str, "[\u4e00-\u9fa5]+", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Multiline);
 								while (ma.Success) {
@@ -205,7 +205,7 @@ namespace soldatia {
 							break;
 						case 1:
 							if (System.Text.RegularExpressions.Regex.IsMatch(str, "[a-zA-Z]+")){
-								falg = true;
+								found = true;
 								tmesg = "字母";
 								System.Text.RegularExpressions.Match ma = System.Text.RegularExpressions.Regex.Match(str, "[a-zA-Z]+", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Multiline);
 								while (ma.Success) {
@@ -217,7 +217,7 @@ namespace soldatia {
 							break;
 						case 2:
 							if (System.Text.RegularExpressions.Regex.IsMatch(str, "[0-9]+")){
-								falg = true;
+								found = true;
 								tmesg = "数字";
 								System.Text.RegularExpressions.Match ma = System.Text.RegularExpressions.Regex.Match(str, "[0-9]+", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Multiline);
 								while (ma.Success) {
@@ -228,48 +228,46 @@ namespace soldatia {
 							break;
 						case 3:
 							if (System.Text.RegularExpressions.Regex.IsMatch(str, @"[^\u4e00-\u9fa5|a-zA-Z|0-9]")){
-								falg = true;
+								found = true;
 								tmesg = "特殊字符";
 								System.Text.RegularExpressions.Regex reg = new System.Text.RegularExpressions.Regex("[\u4e00-\u9fa5|a-zA-Z|0-9]+");
 								strevl = reg.Replace(str, "");
 							}
 							break;
 					}
-					if (!falg)
+					if (!found)
 						valnum = r.Next(0, 4);
 				}
 			}
 			float suspendx = 0;
 			float suspendy;
 			for (int i = 0; i < b.Length; i++) {
-				int fontsizes = _fontSize;
 				// Character x positions are 10, 35, 60 and 85.
 				int h = i == 0 ? 10 : 25;
 				suspendx = suspendx + h;
-				int cl = (int)suspendx;
 				// y ranges over 15.._height-36 or 0.._height-46. Random.Next throws when the lower
 				// bound exceeds the upper, so heights under 50 can fail here.
 				if (f) suspendy = r.Next(15, _height - 35);
 				else suspendy = r.Next(0, _height - 45);
 
-				using (System.Drawing.Font font = new System.Drawing.Font(_fontFamily, (float)fontsizes, GetFontStyle()))
+				using (System.Drawing.Font font = new System.Drawing.Font(_fontFamily, _fontSize, GetFontStyle()))
 				using (SolidBrush brush = new SolidBrush(System.Drawing.ColorTranslator.FromHtml(co[i])))
-					objGraphics.DrawString(b[i].ToString(), font, brush, (float)cl, suspendy);
+					objGraphics.DrawString(b[i].ToString(), font, brush, suspendx, suspendy);
 			}
 			
 
 			if (ModeType == 2) {
 				using (System.Drawing.Font font = new System.Drawing.Font("宋体", 9, FontStyle.Regular))
 				using (SolidBrush brush = new SolidBrush(System.Drawing.ColorTranslator.FromHtml("#008000")))
-					objGraphics.DrawString("输入图中出现的", font, brush, (float)4, f ? 2 : (float)_height - 16);
+					objGraphics.DrawString("输入图中出现的", font, brush, 4, f ? 2 : _height - 16);
 
 				using (System.Drawing.Font font = new System.Drawing.Font("宋体", 9, FontStyle.Regular))
 				using (SolidBrush brush = new SolidBrush(System.Drawing.ColorTranslator.FromHtml("#FF0000")))
-					objGraphics.DrawString(tmesg, font, brush, (float)90, f ? 2 : _height - 16);
+					objGraphics.DrawString(tmesg, font, brush, 90, f ? 2 : _height - 16);
 			} else if (ModeType == 3) {
 				using (System.Drawing.Font font = new System.Drawing.Font("宋体", 9, FontStyle.Regular))
 				using (SolidBrush brush = new SolidBrush(System.Drawing.ColorTranslator.FromHtml("#FF0000")))
-					objGraphics.DrawString(tmesg, font, brush, (float)6, f ? 2 : _height - 16);
+					objGraphics.DrawString(tmesg, font, brush, 6, f ? 2 : _height - 16);
 			}
 
 			objGraphics.Dispose();
@@ -339,7 +337,7 @@ namespace soldatia {
 		private void Page_Load(object sender, System.EventArgs e) {
 			FillImageProperties();
 			Response.ContentType = "image/Jpeg";
-			using (Bitmap image = GetneralCodeImage())
+			using (Bitmap image = GenerateCodeImage())
 				image.Save(Response.OutputStream, ImageFormat.Jpeg);
 		}
 		#region 属性
