@@ -141,8 +141,6 @@ namespace soldatia
         public string Save()
         {
             using Image img = Image.FromStream(file.InputStream);
-            string ads = Config.Settings["LogoPathW"];
-            string ads1 = Config.Settings["LogoPathH"];
             int oldW;
             int oldH;
             oldW = img.Width;
@@ -171,19 +169,19 @@ namespace soldatia
                             // size and is never enlarged.
                             if (oldW - viewW > 0 || oldH - viewH > 0)
                             {
-                                float apol;
-                                float apols;
-                                float apolw;
-                                apol = oldW / viewW;
-                                apols = oldH / viewH;
+                                float ratioW;
+                                float ratioH;
+                                float ratio;
+                                ratioW = oldW / viewW;
+                                ratioH = oldH / viewH;
 
-                                apolw = apol;
-                                if (apols - apolw > 0)
+                                ratio = ratioW;
+                                if (ratioH - ratio > 0)
                                 {
-                                    apolw = apols;
+                                    ratio = ratioH;
                                 }
-                                viewW = oldW / apolw;
-                                viewH = oldH / apolw;
+                                viewW = oldW / ratio;
+                                viewH = oldH / ratio;
                             }
                             else
                             {
@@ -237,20 +235,20 @@ namespace soldatia
                     // Same fit-inside-the-box rule as the preview copies.
                     if (oldW - zoomW > 0 || oldH - zoomH > 0)
                     {
-                        float apol;
-                        float apols;
-                        float apolw;
+                        float ratioW;
+                        float ratioH;
+                        float ratio;
 
-                        apol = oldW / zoomW;
-                        apols = oldH / zoomH;
+                        ratioW = oldW / zoomW;
+                        ratioH = oldH / zoomH;
 
-                        apolw = apol;
-                        if (apols - apolw > 0)
+                        ratio = ratioW;
+                        if (ratioH - ratio > 0)
                         {
-                            apolw = apols;
+                            ratio = ratioH;
                         }
-                        zoomW = oldW / apolw;
-                        zoomH = oldH / apolw;
+                        zoomW = oldW / ratio;
+                        zoomH = oldH / ratio;
                     }
                     else
                     {
@@ -265,7 +263,6 @@ namespace soldatia
                     zoomH = oldH;
                 }
                 string logopath;
-                logopath = ads;
                 // The logo file is taken from the LogoPath setting.
                 logopath = Config.Settings["LogoPath"];
                 using Bitmap changeIntoBitMap = new Bitmap(Convert.ToInt32(zoomW), Convert.ToInt32(zoomH));
@@ -292,11 +289,10 @@ namespace soldatia
                     {
                         // Modarray returns the logo's top-left corner as strings.
                         string[] wandh = Modarray(mod, Convert.ToInt32(zoomW), Convert.ToInt32(zoomH), modpics, Convert.ToInt32(width), Convert.ToInt32(height), padding);
-                        var palette = new Rectangle(Convert.ToInt32(wandh[0]), Convert.ToInt32(wandh[1]), Convert.ToInt32(width), Convert.ToInt32(height));
-                        var pal = GraphicsUnit.Pixel;
+                        var logoRect = new Rectangle(Convert.ToInt32(wandh[0]), Convert.ToInt32(wandh[1]), Convert.ToInt32(width), Convert.ToInt32(height));
                         graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.High;
                         graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
-                        graphics.DrawImage(image, palette, 0, 0, Convert.ToInt32(width), Convert.ToInt32(height), pal);
+                        graphics.DrawImage(image, logoRect, 0, 0, Convert.ToInt32(width), Convert.ToInt32(height), GraphicsUnit.Pixel);
                         image.Dispose();
                         changeIntoBitMap.Save(Mappath(path), System.Drawing.Imaging.ImageFormat.Jpeg);
                     }
@@ -320,8 +316,7 @@ namespace soldatia
                         img.Dispose();
                         return "-4";
                     }
-                    Color color = Color.Empty;
-                    color = GenerateColor(colorstring);
+                    Color color = GenerateColor(colorstring);
                     int w;
                     int h;
                     w = Convert.ToInt32(wandh[0]);
@@ -390,32 +385,23 @@ namespace soldatia
             switch (ymod)
             {
                 case 1:
-                    string sstr = Convert.ToString(padd) + "," + Convert.ToString(padd);
-                    return sstr.Split(new Char[] { ',' });
+                    return (Convert.ToString(padd) + "," + Convert.ToString(padd)).Split(new Char[] { ',' });
                 case 2:
-                    string tstr = Convert.ToString((width - pwidth) / 2) + "," + Convert.ToString(padd);
-                    return tstr.Split(new Char[] { ',' });
+                    return (Convert.ToString((width - pwidth) / 2) + "," + Convert.ToString(padd)).Split(new Char[] { ',' });
                 case 3:
-                    string twstr = Convert.ToString(width - pwidth - padd) + "," + Convert.ToString(padd);
-                    return twstr.Split(new Char[] { ',' });
+                    return (Convert.ToString(width - pwidth - padd) + "," + Convert.ToString(padd)).Split(new Char[] { ',' });
                 case 4:
-                    string fstr = Convert.ToString(padd) + "," + Convert.ToString((height - pheight) / 2);
-                    return fstr.Split(new Char[] { ',' });
+                    return (Convert.ToString(padd) + "," + Convert.ToString((height - pheight) / 2)).Split(new Char[] { ',' });
                 case 5:
-                    string str5 = Convert.ToString((width - pwidth) / 2) + "," + Convert.ToString((height - pheight) / 2);
-                    return str5.Split(new Char[] { ',' });
+                    return (Convert.ToString((width - pwidth) / 2) + "," + Convert.ToString((height - pheight) / 2)).Split(new Char[] { ',' });
                 case 6:
-                    string str6 = Convert.ToString(width - pwidth - padd) + "," + Convert.ToString((height - pheight) / 2);
-                    return str6.Split(new Char[] { ',' });
+                    return (Convert.ToString(width - pwidth - padd) + "," + Convert.ToString((height - pheight) / 2)).Split(new Char[] { ',' });
                 case 7:
-                    string sevstr = Convert.ToString(padd) + "," + Convert.ToString(height - pheight - padd);
-                    return sevstr.Split(new Char[] { ',' });
+                    return (Convert.ToString(padd) + "," + Convert.ToString(height - pheight - padd)).Split(new Char[] { ',' });
                 case 8:
-                    string eightstr = Convert.ToString((width - pwidth) / 2) + "," + Convert.ToString(height - pheight - padd);
-                    return eightstr.Split(new Char[] { ',' });
+                    return (Convert.ToString((width - pwidth) / 2) + "," + Convert.ToString(height - pheight - padd)).Split(new Char[] { ',' });
                 case 9:
-                    string ninestr = Convert.ToString(width - pwidth - padd) + "," + Convert.ToString(height - pheight - padd);
-                    return ninestr.Split(new Char[] { ',' });
+                    return (Convert.ToString(width - pwidth - padd) + "," + Convert.ToString(height - pheight - padd)).Split(new Char[] { ',' });
                 default:
                     return str.Split(new Char[] { ',' });
             }
