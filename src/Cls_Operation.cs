@@ -463,10 +463,10 @@ public class Cls_Operation
     public String GetLanguage()
     {
         String sLanguage;
-        HttpRequest objResponse = System.Web.HttpContext.Current.Request;
+        HttpRequest objRequest = System.Web.HttpContext.Current.Request;
         // Takes the first Accept-Language entry as sent, quality suffix included; empty when the
         // header is absent.
-        sLanguage = objResponse.UserLanguages == null ? string.Empty : objResponse.UserLanguages[0];
+        sLanguage = objRequest.UserLanguages == null ? string.Empty : objRequest.UserLanguages[0];
         return sLanguage;
     }
     #endregion

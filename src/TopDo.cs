@@ -32,7 +32,7 @@ public class TOPdo
         using SqlConnection conn = CDatabase.wtoconn();
         conn.Open();
         using SqlCommand myCom = new SqlCommand("select count(*) from cart where userid=" + userid + " and pid=" + pid + " and Attribute=@Catt", conn);
-        myCom.Parameters.AddWithValue("@Catt", (object)Catt ?? string.Empty);
+        myCom.Parameters.AddWithValue("@Catt", Catt ?? string.Empty);
         int k = Convert.ToInt32(myCom.ExecuteScalar());
         if (k > 0)
         {
@@ -52,7 +52,7 @@ public class TOPdo
         using SqlConnection conn = CDatabase.wtoconn();
         conn.Open();
         using SqlCommand myCom = new SqlCommand("select count(*) from MemberVIP where vipusername=@username", conn);
-        myCom.Parameters.AddWithValue("@username", (object)username ?? string.Empty);
+        myCom.Parameters.AddWithValue("@username", username ?? string.Empty);
         int i = Convert.ToInt32(myCom.ExecuteScalar());
         if (i > 0)
         {
@@ -69,8 +69,8 @@ public class TOPdo
         using SqlConnection conn = CDatabase.wtoconn();
         conn.Open();
         using SqlCommand myCom = new SqlCommand("select count(*) from MemberVIP where vipusername=@UserName and vipuserpwd=@PassWord and isok='y'", conn);
-        myCom.Parameters.AddWithValue("@UserName", (object)UserName ?? string.Empty);
-        myCom.Parameters.AddWithValue("@PassWord", (object)PassWord ?? string.Empty);
+        myCom.Parameters.AddWithValue("@UserName", UserName ?? string.Empty);
+        myCom.Parameters.AddWithValue("@PassWord", PassWord ?? string.Empty);
         int i = Convert.ToInt32(myCom.ExecuteScalar());
         if (i > 0)
         {

@@ -13,8 +13,8 @@ public class wtodo
         using SqlConnection conn = CDatabase.wtoconn();
         conn.Open();
         using SqlCommand myCom = new SqlCommand("select count(*) from UserAdmin where UserName=@UserName and UserPwd=@PassWord and isopen='open'", conn);
-        myCom.Parameters.AddWithValue("@UserName", (object)UserName ?? string.Empty);
-        myCom.Parameters.AddWithValue("@PassWord", (object)PassWord ?? string.Empty);
+        myCom.Parameters.AddWithValue("@UserName", UserName ?? string.Empty);
+        myCom.Parameters.AddWithValue("@PassWord", PassWord ?? string.Empty);
         int i = Convert.ToInt32(myCom.ExecuteScalar());
         if (i > 0)
         {

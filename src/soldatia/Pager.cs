@@ -29,7 +29,7 @@ public class Pager {
 		}
 		_maxpage=Math.Max(_maxpage, 1);
 		_currentPage = Math.Max(Math.Min(_currentPage, _maxpage), 1);
-		SetItem("total", (object)_total);
+		SetItem("total", _total);
 	}
 	public void Calculate(int cp, int per){
 		if(cp==0){
@@ -44,7 +44,7 @@ public class Pager {
 		}
 		_maxpage=Math.Max(maxpage, 1);
 		_currentPage = Math.Max(Math.Min(_currentPage, _maxpage), 1);
-		SetItem("total", (object)_total);
+		SetItem("total", _total);
 	}
 	public void InitPager(){
 		string s=null;
