@@ -2,7 +2,7 @@ using System;
 using obnoro;
 using Xunit;
 
-// The site's data access against the SQL Server stand-in, through the first commit's own classes.
+// The site's data access against the SQL Server stand-in, through the site's own classes.
 public class DatabaseTests
 {
 	static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 8);

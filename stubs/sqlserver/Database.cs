@@ -37,7 +37,7 @@ class Database
 		connection.CreateFunction("datediff", (string unit, string a, string b) => DateDiff(unit, a, b));
 		connection.CreateFunction("datepart", (string unit, string d) => DatePart(unit, d));
 		connection.CreateFunction("patindex", (string pattern, string s) => PatIndex(pattern, s));
-		var results = Execute(schema, new Dictionary<string, object>(), out string error);
+		Execute(schema, new Dictionary<string, object>(), out string error);
 		if (error != null) throw new InvalidOperationException("schema: " + error);
 	}
 
