@@ -78,15 +78,15 @@ namespace elvidex.web
             Response.Expires = 0;
 
             //查看COOKIE是否存在
-            bool SerialNumber = false;
+            bool HasSerialNumber = false;
 
             //创建COOKIE序列号
             string VSerialNumber = soldatia.Text.GetDateTime("short") + soldatia.Text.RandomNumber(3);
 
             HttpCookie CookieSN = Request.Cookies["XL_SN"];
             if (CookieSN != null && CookieSN.Values["SN"] != null)
-                SerialNumber = true;
-            if (!SerialNumber)
+                HasSerialNumber = true;
+            if (!HasSerialNumber)
             {
                 HttpCookie XL_SN = new HttpCookie("XL_SN");
                 XL_SN.Expires = DateTime.Now.AddDays(0.01);
