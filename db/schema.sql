@@ -1,4 +1,4 @@
--- SQL Server schema of every table the site reads or writes, with the seed rows that its jobs need.
+-- SQL Server schema of every table the site reads or writes, with the seed rows that its pages and helpers need.
 
 -- 论坛
 CREATE TABLE BBS_Announce (
